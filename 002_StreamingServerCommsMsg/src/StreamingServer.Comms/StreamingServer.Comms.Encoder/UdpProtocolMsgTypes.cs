@@ -1,0 +1,9 @@
+namespace Melledor.StreamingServer.Comms.Encoder.UDP
+{
+    public enum UdpProtocolType : byte
+    {
+        Supported = 0,
+        StatusOK,
+        MissingPackets
+    }
+}
