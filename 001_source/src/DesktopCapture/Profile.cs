@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using Melledor.Encoder;
 using Melledor.Encoder.Controllers;
 using Melledor.Encoder.DirectShow;
-using Melledor.Encoder.Filters;
-using Melledor.Encoder.Interop;
 
 
 namespace DesktopCapture

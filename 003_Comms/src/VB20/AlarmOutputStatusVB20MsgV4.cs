@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using Melledor.Encoder.Comms.Common;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
@@ -58,7 +57,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public AlarmOutputStatusVB20MsgV4(string streamName, AlarmOutputStatus status, byte alarmOutputId, string alarmOutputName, UInt16 messageId)
-            : base(VB20Type.VB20, 4, messageId)
+            : base(VB20Type.AlarmOutputStatus, 4, messageId)
         {
             StreamName = streamName;
             AlarmOutputStatus = status;

@@ -43,7 +43,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
 
         public DeleteTriggeredEventsVB20MsgV1(DateTime eventsOlder, List<TriggeredEventTypes> eventFilter, string streamName, UInt16 messageId)
-            : base(VB20Type.DeleteTriggeredEvents, 1, messageId)
+            : base(VB20Type.DeleteTriggedEvents, 1, messageId)
         {
             EventsOlder     = eventsOlder;
             EventTypesFilter = eventFilter;

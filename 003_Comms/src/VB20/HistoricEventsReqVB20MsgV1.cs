@@ -59,7 +59,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
 
         public HistoricEventsReqVB20MsgV1(DateTime startOfRequest, DateTime endOfRequest, List<TriggeredEventTypes> eventFilter, string streamName, UInt16 messageId)
-            : base(VB20Type.HistoricEventsReq, 1, messageId)
+            : base(VB20Type.GetHistoricEvents, 1, messageId)
         {
             StartOfRequest  = startOfRequest;
             EndOfRequest    = endOfRequest;

@@ -221,7 +221,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
 
         public HistoricEventsResVB20MsgV1(string streamName, List<HistoricEventInformationV1> historicInfo, UInt16 messageId)
-            : base(VB20Type.HistoricEventsRes, 1, messageId)
+            : base(VB20Type.HistoricEvents, 1, messageId)
         {
             StreamName          = streamName;
             HistoricEventInfo   = historicInfo;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using Melledor.Encoder.Comms.Common;
 using Melledor.StreamingServer.Comms.Common.VB20;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using Melledor.Encoder.Comms.Common;
 using Melledor.StreamingServer.Comms.Common.VB20;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20 
@@ -24,7 +23,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetHostAndWtcInfomationVB20MsgV1(string webRTCPrefix, UInt16 messageId)
-            : base(VB20Type.HOST_AND_WEBRTC_INFORMATION, 1, messageId)
+            : base(VB20Type.SetHostAndWtcInfomation, 1, messageId)
         {
             WebRTCPrefix = webRTCPrefix;
         }

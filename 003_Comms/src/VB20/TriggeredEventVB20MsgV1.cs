@@ -40,7 +40,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
                        
             EventTime = new DateTime(year, month, day, hour, minute, second);
             
-            EventType = (TriggeredEventTypes)reader.ReadByte();
+            EventType = (TriggeredEventTypes)reader.ReadSByte();
 
             // Read in the stream name
             int size = IPAddress.NetworkToHostOrder(reader.ReadInt32());

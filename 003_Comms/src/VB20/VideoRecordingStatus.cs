@@ -17,5 +17,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// Video recording is disabled.
 		/// </summary>
 		Disabled = 255,
+		Recording = 0x01,
+		NotRecording = 0x00
 	}
 }

@@ -13,7 +13,6 @@ using DirectShowLib;
 
 using V264Filters.Interop;
 
-using Melledor.Win32;
 using Melledor.Encoder.Controllers;
 using Melledor.Encoder.DirectShow;
 using Melledor.StreamingServer.Comms.Common;

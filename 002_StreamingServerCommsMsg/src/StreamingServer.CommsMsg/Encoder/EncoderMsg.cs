@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 
 using Melledor.StreamingServer.Comms.Common;
+using Melledor.StreamingServer.Comms.Common.AlertServer;
 using Melledor.StreamingServer.Comms.Common.Passthrough;
 using Melledor.StreamingServer.Comms.Common.PTT;
 using Melledor.StreamingServer.Comms.Common.VB20;
@@ -85,6 +86,9 @@ namespace Melledor.StreamingServer.Comms.Encoder {
                 break;
               case EncoderMsgType.VB20_MSG:
                 retMsg = VB20Msg.EncoderCreate( b );
+                break;
+              case EncoderMsgType.ALERT_SERVER_MSG:
+                retMsg = AlertServerMsg.Create( b );
                 break;
             }
           }

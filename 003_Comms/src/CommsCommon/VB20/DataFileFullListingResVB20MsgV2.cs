@@ -31,7 +31,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="dataFileType">The data file type</param>
 		/// <param name="fileListing">The file listing</param>
 		/// <param name="messageId">The message ID</param>
-		public DataFileFullListingResVB20MsgV3(DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileFullListingRes, 3, messageId)
+		public DataFileFullListingResVB20MsgV3(DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileFullListing, 3, messageId)
 		{
 			DataFileType = dataFileType;
 			FileListing = fileListing;
@@ -123,7 +123,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="dataFileType">The data file type</param>
 		/// <param name="fileListing">The file listing</param>
 		/// <param name="messageId">The message ID</param>
-		public DataFileFullListingResVB20MsgV4(string streamName, DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileFullListingRes, 4, messageId)
+		public DataFileFullListingResVB20MsgV4(string streamName, DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileFullListing, 4, messageId)
 		{
 			StreamName = streamName;
 			DataFileType = dataFileType;

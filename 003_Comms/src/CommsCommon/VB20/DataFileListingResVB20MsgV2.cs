@@ -31,7 +31,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="dataFileType">The data file type</param>
 		/// <param name="fileListing">The file listing</param>
 		/// <param name="messageId">The message ID</param>
-		public DataFileListingResVB20MsgV3(DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileListingRes, 3, messageId)
+		public DataFileListingResVB20MsgV3(DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileListing, 3, messageId)
 		{
 			DataFileType = dataFileType;
 			FileListing = fileListing;
@@ -123,7 +123,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="dataFileType">The data file type</param>
 		/// <param name="fileListing">The file listing</param>
 		/// <param name="messageId">The message ID</param>
-		public DataFileListingResVB20MsgV4(string streamName, DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileListingRes, 4, messageId)
+		public DataFileListingResVB20MsgV4(string streamName, DataFileType dataFileType, string[] fileListing, ushort messageId) : base(VB20Type.DataFileListing, 4, messageId)
 		{
 			StreamName = streamName;
 			DataFileType = dataFileType;

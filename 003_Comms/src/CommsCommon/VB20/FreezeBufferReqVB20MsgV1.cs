@@ -23,7 +23,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// </summary>
 		/// <param name="value">The value</param>
 		/// <param name="messageId">The message ID</param>
-		public FreezeBufferReqVB20MsgV1(byte value, ushort messageId) : base(VB20Type.FreezeBufferReq, 1, messageId)
+		public FreezeBufferReqVB20MsgV1(byte value, ushort messageId) : base(VB20Type.FreezeBuffer, 1, messageId)
 		{
 			Value = value;
 		}

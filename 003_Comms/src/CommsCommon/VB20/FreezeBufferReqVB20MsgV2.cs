@@ -27,7 +27,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="streamName">The stream name</param>
 		/// <param name="value">The value</param>
 		/// <param name="messageId">The message ID</param>
-		public FreezeBufferReqVB20MsgV2(string streamName, byte value, ushort messageId) : base(VB20Type.FreezeBufferReq, 2, messageId)
+		public FreezeBufferReqVB20MsgV2(string streamName, byte value, ushort messageId) : base(VB20Type.FreezeBuffer, 2, messageId)
 		{
 			StreamName = streamName;
 			Value = value;

@@ -167,7 +167,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="speedNumerator">The speed numberator</param>
 		/// <param name="speedDenominator">The speed denominator</param>
 		/// <param name="messageId">Message ID</param>
-		public SetPlaybackReqVB20MsgV2(string streamName, PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, byte speedNumerator, byte speedDenominator, ushort messageId) : base(VB20Type.SetPlaybackReq, 2, messageId)
+		public SetPlaybackReqVB20MsgV2(string streamName, PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, byte speedNumerator, byte speedDenominator, ushort messageId) : base(VB20Type.SetPlayback, 2, messageId)
 		{
 			StreamName = streamName;
 			PlaybackMode = playbackMode;

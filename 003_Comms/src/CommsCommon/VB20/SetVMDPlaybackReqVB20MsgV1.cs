@@ -117,7 +117,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="second">The second</param>
 		/// <param name="channelId">The channel Id</param>
 		/// <param name="messageId">Message ID</param>
-		public SetVMDPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, ushort messageId) : base(VB20Type.SetVMDPlaybackReq, 1, messageId)
+		public SetVMDPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, ushort messageId) : base(VB20Type.SetVMDPlayback, 1, messageId)
 		{
 			PlaybackMode = playbackMode;
 			Year = year;
@@ -323,7 +323,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="second">The second</param>
 		/// <param name="channelId">The channel Id</param>
 		/// <param name="messageId">Message ID</param>
-		public SetVMDPlaybackReqVB20MsgV2(string streamName, PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, ushort messageId) : base(VB20Type.SetVMDPlaybackReq, 2, messageId)
+		public SetVMDPlaybackReqVB20MsgV2(string streamName, PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, ushort messageId) : base(VB20Type.SetVMDPlayback, 2, messageId)
 		{
 			StreamName = streamName;
 			PlaybackMode = playbackMode;

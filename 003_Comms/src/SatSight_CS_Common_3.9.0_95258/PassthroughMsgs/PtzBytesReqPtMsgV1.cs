@@ -12,7 +12,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public PTZBytesReqPtMsgV1(byte[] ptzBytes)
-            : base(PassthroughType.PtzBytes, PASSTHROUGH_MSG_DEFAULT_VERSION)
+            : base(PassthroughType.PTZBytes, PASSTHROUGH_MSG_DEFAULT_VERSION)
         {
             this.PTZBytes = ptzBytes;
         }

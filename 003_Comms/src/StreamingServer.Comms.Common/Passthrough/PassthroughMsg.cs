@@ -8,6 +8,22 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 	/// </summary>
 	public abstract class PassthroughMsg : CommsMsg
 	{
+		#region Constants
+		/// <summary>
+		/// The version that a passthrough message has unless it says otherwise
+		/// </summary>
+		protected const byte PASSTHROUGH_MSG_DEFAULT_VERSION = PTMsgVersion.One;
+
+		/// <summary>
+		/// The passthrough message versions
+		/// </summary>
+		protected static class PTMsgVersion
+		{
+			public const byte One = 1;
+			public const byte Two = 2;
+		}
+		#endregion
+
 		#region Properties
 		/// <summary>
 		/// Gets the passthrough type
@@ -36,7 +52,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 		/// </summary>
 		/// <param name="ptType">The passthrough type</param>
 		/// <param name="version">The version number</param>
-		protected PassthroughMsg(PassthroughType ptType, byte version) : base((byte) CommsType.Passthrough)
+		protected PassthroughMsg(PassthroughType ptType, byte version) : base((byte) CommsMsgType.PASS_THROUGH_V2_MSG)
 		{
 			PassthroughType = ptType;
 			Version = version;

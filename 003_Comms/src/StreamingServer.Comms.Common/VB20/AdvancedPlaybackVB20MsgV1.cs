@@ -174,7 +174,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="speedNumerator">command speed numerator</param>
 		/// <param name="messageId">The message id of the message</param>
 		public AdvancedPlaybackVB20MsgV1(string streamName, AdvancedPlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, byte speedNumerator, byte speedDenominator, ushort messageId)
-			: base(VB20Type.AdvancedPlaybackMode, 1, messageId)
+			: base(VB20Type.AdvancedPlayback, 1, messageId)
 		{
 			StreamName = streamName;
 			PlaybackMode = playbackMode;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using Melledor.StreamingServer.Comms.Common.ExtensionMethods;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
@@ -66,7 +65,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="endDateTime">The end datetime to request until</param>
 		/// <param name="messageId">The message id of the message</param>
 		public AlarmEventLogReqVB20MsgV1(DateTime startDateTime, DateTime endDateTime, ushort messageId)
-			: base(VB20Type.AlarmEventLogRequest, 1, messageId)
+			: base(VB20Type.AlarmEventLog, 1, messageId)
 		{
 			StartDateTime = startDateTime;
 			EndDateTime = endDateTime;

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using Melledor.StreamingServer.Comms.Common.ExtensionMethods;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
@@ -41,7 +40,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="alarmEventLogList">The alarm event log list returned</param>
 		/// <param name="messageId">The message id of the message</param>
 		public AlarmEventLogResVB20MsgV3(string[] alarmEventLogList, ushort messageId)
-			: base(VB20Type.AlarmEventLogRequest, 3, messageId)
+			: base(VB20Type.AlarmEventLog, 3, messageId)
 		{
 			AlarmEventLogList = alarmEventLogList;
 		}

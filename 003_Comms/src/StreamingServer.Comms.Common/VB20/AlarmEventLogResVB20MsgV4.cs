@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Net;
 using System.Text;
-using Melledor.StreamingServer.Comms.Common.ExtensionMethods;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
@@ -54,7 +53,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="alarmEventLogList">The alarm event log list returned</param>
 		/// <param name="messageId">The message id of the message</param>
 		public AlarmEventLogResVB20MsgV4(string streamName, string[] alarmEventLogList, ushort messageId)
-			: base(VB20Type.AlarmEventLogRequest, 4, messageId)
+			: base(VB20Type.AlarmEventLog, 4, messageId)
 		{
 			StreamName = streamName;
 			AlarmEventLogList = alarmEventLogList;

@@ -36,7 +36,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// </summary>
 		/// <param name="configurationData"></param>
 		/// <param name="messageId">The message id of the message</param>
-		public MobileApplicationConfigMsgV1(string configurationData, ushort messageId) : base(VB20Type.MobileClientAppConfig, 1, messageId)
+		public MobileApplicationConfigMsgV1(string configurationData, ushort messageId) : base(VB20Type.MobileApplicationConfigMsg, 1, messageId)
 		{
 			ConfigurationData = configurationData;
 		}

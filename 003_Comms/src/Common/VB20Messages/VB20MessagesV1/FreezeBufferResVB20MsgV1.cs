@@ -17,7 +17,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		}
 
 		public FreezeBufferResVB20MsgV1(byte value, ushort messageId)
-			: base(VB20Type.Freeze, 1, messageId)
+			: base(VB20Type.FreezeBuffer, 1, messageId)
 		{
 			Value = value;
 		}

@@ -23,7 +23,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		}
 
         public FreezeBufferResVB20MsgV2(string streamName, byte value, ushort messageId)
-			: base(VB20Type.Freeze, 2, messageId)
+			: base(VB20Type.FreezeBuffer, 2, messageId)
 		{
             StreamName = streamName;
 

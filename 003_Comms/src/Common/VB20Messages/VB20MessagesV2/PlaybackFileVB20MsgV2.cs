@@ -30,7 +30,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		}
 
 		public PlaybackFileVB20MsgV2(string streamName, string filename, ushort messageId)
-			: base(VB20Type.Playback, 2, messageId)
+			: base(VB20Type.PlaybackFile, 2, messageId)
 		{
 			StreamName = streamName;
 			Filename = filename;

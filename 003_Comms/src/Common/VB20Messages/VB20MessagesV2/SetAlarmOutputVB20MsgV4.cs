@@ -40,7 +40,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetAlarmOutputVB20MsgV4(string streamName, byte outputId, bool on, uint seconds, ushort messageId)
-            : base(VB20Type.Alarm, 4, messageId)
+            : base(VB20Type.SetAlarmOutput, 4, messageId)
         {
             StreamName = streamName;
 

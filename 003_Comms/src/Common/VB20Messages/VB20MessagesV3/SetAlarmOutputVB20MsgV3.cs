@@ -24,7 +24,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetAlarmOutputVB20MsgV3(byte outputId, bool on, uint seconds, ushort messageId)
-            : base(VB20Type.Alarm, 3, messageId)
+            : base(VB20Type.SetAlarmOutput, 3, messageId)
         {
             OutputId = outputId;
             On = on;

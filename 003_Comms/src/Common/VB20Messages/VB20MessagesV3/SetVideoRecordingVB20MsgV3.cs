@@ -24,7 +24,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetVideoRecordingVB20MsgV3(string streamName, byte inputId, bool on, ushort id)
-            : base(VB20Type.VideoRecord, 3, id)
+            : base(VB20Type.SetVideoRecording, 3, id)
         {
             StreamName = streamName;
             InputId = inputId;

@@ -11,7 +11,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             : base(reader)
         {
             byte[] remainingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
-            string[] alarmEventLogList = Encoding.Default.GetString(this.UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] alarmEventLogList = Encoding.Default.GetString(UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             this.AlarmEventLogList = alarmEventLogList;
         }
 
@@ -43,7 +43,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             string eventList = result.ToString();
             if (!string.IsNullOrEmpty(eventList))
             {
-                writer.Write(this.GZip(Encoding.ASCII.GetBytes(eventList)));
+                writer.Write(GZip(Encoding.ASCII.GetBytes(eventList)));
             }
         }
 

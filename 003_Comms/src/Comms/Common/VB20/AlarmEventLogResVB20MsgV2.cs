@@ -13,7 +13,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             int streamLength = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             this.StreamName = streamLength > 0 ? Encoding.ASCII.GetString(reader.ReadBytes((int)Math.Min(streamLength, reader.BaseStream.Length - reader.BaseStream.Position))) : String.Empty;
             byte[] remainingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
-            string[] alarmEventLogList = Encoding.Default.GetString(this.UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] alarmEventLogList = Encoding.Default.GetString(UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             this.AlarmEventLogList = alarmEventLogList;
         }
 
@@ -60,7 +60,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             string eventList = result.ToString();
             if (!string.IsNullOrEmpty(eventList))
             {
-                writer.Write(this.GZip(Encoding.ASCII.GetBytes(eventList)));
+                writer.Write(GZip(Encoding.ASCII.GetBytes(eventList)));
             }
         }
 

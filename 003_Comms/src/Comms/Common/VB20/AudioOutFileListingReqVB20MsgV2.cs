@@ -20,7 +20,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public AudioOutFileListingReqVB20MsgV2(string streamName, ushort messageId)
-            : base(VB20Type.ImageOutFileList, 2, messageId)
+            : base(VB20Type.AudioOutFileListing, 2, messageId)
         {
             this.StreamName = streamName;
         }

@@ -29,7 +29,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public AudioOutFileListingResVB20MsgV1(string[] fileListing, ushort messageId)
-            : base(VB20Type.ImageOutFileList, 1, messageId)
+            : base(VB20Type.AudioOutFileListing, 1, messageId)
         {
             StringBuilder sb = new StringBuilder();
             foreach (string filePath in fileListing)

@@ -25,7 +25,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public AudioOutFileListingResVB20MsgV2(string streamName, AudioOutFileListingResVB20MsgV1 msg)
-            : base(VB20Type.ImageOutFileList, 2, msg.ID)
+            : base(VB20Type.AudioOutFileListing, 2, msg.ID)
         {
             this.StreamName = streamName;
             this.ChecksumValid = msg.ChecksumValid;
@@ -42,7 +42,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public AudioOutFileListingResVB20MsgV2(string streamName, string[] fileListing, ushort messageId)
-            : base(VB20Type.ImageOutFileList, 2, messageId)
+            : base(VB20Type.AudioOutFileListing, 2, messageId)
         {
             this.StreamName = streamName;
             this.FileListing = fileListing;

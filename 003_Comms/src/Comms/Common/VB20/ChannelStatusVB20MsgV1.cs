@@ -76,7 +76,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public ChannelStatusVB20MsgV1(List<ChannelStatus> channelStatusList, ushort messageId)
-            : base(VB20Type.VideoInputStatus, 1, messageId)
+            : base(VB20Type.ChannelStatus, 1, messageId)
         {
             this.ChannelStatusList = channelStatusList;
         }

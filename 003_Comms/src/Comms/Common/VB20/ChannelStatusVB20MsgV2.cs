@@ -50,7 +50,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public ChannelStatusVB20MsgV2(string streamName, List<ChannelStatus> channelStatusList, ushort messageId)
-            : base(VB20Type.VideoInputStatus, 2, messageId)
+            : base(VB20Type.ChannelStatus, 2, messageId)
         {
             this.StreamName = streamName;
             this.ChannelStatusList = channelStatusList;

@@ -49,7 +49,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DataFileResVB20MsgV2(bool filenameValid, uint bytesPerPacket, uint packetCount, uint packetNumber, byte[] dataFile, ushort messageId)
-            : base(VB20Type.DataFileResponse, 2, messageId)
+            : base(VB20Type.DataFile, 2, messageId)
         {
             this.FilenameValid = filenameValid;
             this.BytesPerPacket = bytesPerPacket;

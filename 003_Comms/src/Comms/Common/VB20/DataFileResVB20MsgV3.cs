@@ -42,7 +42,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DataFileResVB20MsgV3(string streamName, bool filenameValid, byte[] dataFile, ushort messageId)
-            : base(VB20Type.DataFileResponse, 3, messageId)
+            : base(VB20Type.DataFile, 3, messageId)
         {
             this.StreamName = streamName;
             this.FileNameValid = filenameValid;
@@ -59,7 +59,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DataFileResVB20MsgV3(string streamName, DataFileResVB20MsgV1 msg, ushort messageId)
-            : base(VB20Type.DataFileResponse, 3, messageId)
+            : base(VB20Type.DataFile, 3, messageId)
         {
             this.StreamName = streamName;
             this.FileNameValid = msg.FilenameValid;

@@ -63,7 +63,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DataFileResVB20MsgV4(string streamName, bool filenameValid, uint bytesPerPacket, uint packetCount, uint packetNumber, byte[] dataFile, ushort messageId)
-            : base(VB20Type.DataFileResponse, 4, messageId)
+            : base(VB20Type.DataFile, 4, messageId)
         {
             this.StreamName = streamName;
             this.FilenameValid = filenameValid;

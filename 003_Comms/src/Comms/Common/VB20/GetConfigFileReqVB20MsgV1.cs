@@ -38,7 +38,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="configFileType">Type of the config file.</param>
         /// <param name="messageId">The message id.</param>
         public GetConfigFileReqVB20MsgV1(ConfigFileType configFileType, ushort messageId)
-            : base(VB20Type.GetConfigFileRequest, 1, messageId)
+            : base(VB20Type.GetConfigFile, 1, messageId)
         {
             this.ConfigFileType = configFileType;
         }

@@ -43,7 +43,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="configFileType">Type of the config file.</param>
         /// <param name="messageId">The message id.</param>
         public GetConfigFileReqVB20MsgV2(string streamName, ConfigFileType configFileType, ushort messageId)
-            : base(VB20Type.GetConfigFileRequest, 2, messageId)
+            : base(VB20Type.GetConfigFile, 2, messageId)
         {
             this.StreamName = streamName;
             this.ConfigFileType = configFileType;

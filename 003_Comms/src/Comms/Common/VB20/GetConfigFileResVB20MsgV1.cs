@@ -50,7 +50,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="configBytes">The config bytes.</param>
         /// <param name="messageId">The message id.</param>
         public GetConfigFileResVB20MsgV1(ConfigFileType configFileType, byte[] configBytes, ushort messageId)
-            : base(VB20Type.GetConfigFileRequest, 1, messageId)
+            : base(VB20Type.GetConfigFile, 1, messageId)
         {
             this.ConfigFileType = configFileType;
             this.ConfigBytes = configBytes;

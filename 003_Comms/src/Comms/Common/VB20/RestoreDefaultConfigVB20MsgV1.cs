@@ -36,7 +36,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// class based on the supplied values.
         /// </summary>
         public RestoreDefaultConfigVB20MsgV1(ushort id)
-            : base(VB20Type.RestoreDefaultConfigRequest, 1, id)
+            : base(VB20Type.RestoreDefaultConfig, 1, id)
         {
         }
         #endregion

@@ -42,7 +42,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// class based on the supplied values.
         /// </summary>
         public RestoreDefaultConfigVB20MsgV2(string streamName, ushort messageId)
-            : base(VB20Type.RestoreDefaultConfigRequest, 2, messageId)
+            : base(VB20Type.RestoreDefaultConfig, 2, messageId)
         {
             this.StreamName = streamName;
         }

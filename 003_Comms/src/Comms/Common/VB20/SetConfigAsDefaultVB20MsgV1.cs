@@ -37,7 +37,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// class based on the supplied values.
         /// </summary>
         public SetConfigAsDefaultVB20MsgV1(ushort id)
-            : base(VB20Type.SetConfigAsDefaultRequest, 1, id)
+            : base(VB20Type.SetConfigAsDefault, 1, id)
         {
         }
         #endregion

@@ -42,7 +42,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// class based on the supplied values.
         /// </summary>
         public SetConfigAsDefaultVB20MsgV2(string streamName, ushort messageId)
-            : base(VB20Type.SetConfigAsDefaultRequest, 2, messageId)
+            : base(VB20Type.SetConfigAsDefault, 2, messageId)
         {
             this.StreamName = streamName;
         }

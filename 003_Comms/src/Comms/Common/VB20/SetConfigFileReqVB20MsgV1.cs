@@ -52,7 +52,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="configBytes">The config bytes.</param>
         /// <param name="messageId">The message id.</param>
         public SetConfigFileReqVB20MsgV1(ConfigFileType configFileType, byte[] configBytes, ushort messageId)
-            : base(VB20Type.SetConfigFileRequest, 1, messageId)
+            : base(VB20Type.SetConfigFile, 1, messageId)
         {
             this.ConfigFileType = configFileType;
             this.ConfigBytes = configBytes;

@@ -58,7 +58,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="configBytes">The config bytes.</param>
         /// <param name="messageId">The message id.</param>
         public SetConfigFileReqVB20MsgV2(string streamName, ConfigFileType configFileType, byte[] configBytes, ushort messageId)
-            : base(VB20Type.SetConfigFileRequest, 2, messageId)
+            : base(VB20Type.SetConfigFile, 2, messageId)
         {
             this.StreamName = streamName;
             this.ConfigFileType = configFileType;

@@ -45,7 +45,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="md5Check">if set to <c>true</c> [MD5 check].</param>
         /// <param name="messageId">The message id.</param>
         public SetConfigFileResVB20MsgV1(bool md5Check, ushort messageId)
-            : base(VB20Type.SetConfigFileRequest, 1, messageId)
+            : base(VB20Type.SetConfigFile, 1, messageId)
         {
             this.MD5Check = md5Check;
         }

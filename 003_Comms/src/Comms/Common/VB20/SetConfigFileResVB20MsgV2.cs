@@ -50,7 +50,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="md5Check">if set to <c>true</c> [MD5 check].</param>
         /// <param name="messageId">The message id.</param>
         public SetConfigFileResVB20MsgV2(string streamName, bool md5Check, ushort messageId)
-            : base(VB20Type.SetConfigFileRequest, 2, messageId)
+            : base(VB20Type.SetConfigFile, 2, messageId)
         {
             this.StreamName = streamName;
             this.MD5Check = md5Check;

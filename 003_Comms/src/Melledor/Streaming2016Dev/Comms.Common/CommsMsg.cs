@@ -28,4 +28,20 @@ namespace Melledor.StreamingServer.Comms.Common
 		string StreamName { get; }
 	}
 
+	public interface IEncoderToServerMsg : ICommsMsg
+	{
+	}
+
+	public interface IServerToEncoderMsg : ICommsMsg
+	{
+	}
+
+	public interface IClientToServerMsg : ICommsMsg
+	{
+	}
+
+	public interface IServerToClientMsg : ICommsMsg
+	{
+	}
+
 }

@@ -7,7 +7,7 @@ namespace Melledor.StreamingServer.Comms.Common.PTT {
             Payload = rdr.ReadBytes((int)(rdr.BaseStream.Length - rdr.BaseStream.Position));
         }
 
-        public PTTDataMsg(byte[] payload) : base((byte)CommsMsgType.PttData) {
+        public PTTDataMsg(byte[] payload) : base((byte)CommsMsgType.PTT_DATA_MSG) {
             Payload = payload;
         }
 
@@ -30,7 +30,7 @@ namespace Melledor.StreamingServer.Comms.Common.PTT {
         public PTTInitMsg(BinaryReader rdr) : base(rdr) {
             Codec = rdr.ReadByte();
         }
-        public PTTInitMsg(byte codec) : base((byte)CommsMsgType.PttInit) {
+        public PTTInitMsg(byte codec) : base((byte)CommsMsgType.PTT_INIT_MSG) {
             Codec = codec;
         }
 
@@ -51,7 +51,7 @@ namespace Melledor.StreamingServer.Comms.Common.PTT {
             Start = rdr.ReadByte() > 0 ? true : false;
         }
 
-        public PTTRequestMsg(bool start) : base((byte)CommsMsgType.PttRequest) {
+        public PTTRequestMsg(bool start) : base((byte)CommsMsgType.PTT_REQUEST_MSG) {
             Start = start;
         }
 
@@ -72,7 +72,7 @@ namespace Melledor.StreamingServer.Comms.Common.PTT {
             PTTStatus = (PTTStatus)rdr.ReadByte();
         }
 
-        public PTTStatusMsg(PTTStatus pttStatus) : base((byte)CommsMsgType.PttStatus) {
+        public PTTStatusMsg(PTTStatus pttStatus) : base((byte)CommsMsgType.PTT_STATUS_MSG) {
             PTTStatus = pttStatus;
         }
 

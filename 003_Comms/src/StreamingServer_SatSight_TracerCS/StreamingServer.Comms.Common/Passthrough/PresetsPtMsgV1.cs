@@ -29,7 +29,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public PresetsPtMsgV1(byte action, byte number, string data)
-            : base(PassthroughType.Presets, PTMsgVersion.One)
+            : base(PassthroughType.PreSet, PTMsgVersion.One)
         {
             this.Action = action;
             this.Number = number;

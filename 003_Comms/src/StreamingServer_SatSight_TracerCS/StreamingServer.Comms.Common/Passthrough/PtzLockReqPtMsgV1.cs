@@ -16,7 +16,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public PtzLockReqPtMsgV1(enLockRequestType requestType)
-            : base(PassthroughType.PtzLok, PASSTHROUGH_MSG_DEFAULT_VERSION)
+            : base(PassthroughType.PtzLock, PASSTHROUGH_MSG_DEFAULT_VERSION)
         {
             _requestType = requestType;
         }

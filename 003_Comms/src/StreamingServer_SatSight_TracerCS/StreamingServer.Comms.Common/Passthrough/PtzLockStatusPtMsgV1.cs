@@ -19,7 +19,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public PtzLockStatusPtMsgV1(enPtzLockStatus status)
-            : base(PassthroughType.PtzLok, PASSTHROUGH_MSG_DEFAULT_VERSION)
+            : base(PassthroughType.PtzLock, PASSTHROUGH_MSG_DEFAULT_VERSION)
         {
             _lockStatus = status;
         }

@@ -13,7 +13,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public PTZReqPtMsgV1(byte command, byte argument1, byte argument2)
-            : base(PassthroughType.Ptz, PASSTHROUGH_MSG_DEFAULT_VERSION)
+            : base(PassthroughType.PTZ, PASSTHROUGH_MSG_DEFAULT_VERSION)
         {
             this.Command = command;
             this.Argument1 = argument1;

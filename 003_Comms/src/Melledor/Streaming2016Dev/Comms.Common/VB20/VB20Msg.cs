@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Diagnostics;
 
-using Melledor.StreamingServer.Comms.Common.VB20.File;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
@@ -41,12 +40,12 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
 		#region Methods...
 
-		protected string CalculateMD5Hash( string input )
+		protected static string CalculateMD5Hash( string input )
 		{
 			return CalculateMD5Hash( Encoding.ASCII.GetBytes( input ) );
 		}
 
-		protected string CalculateMD5Hash( byte[] inputBytes )
+		protected static string CalculateMD5Hash( byte[] inputBytes )
 		{
 			byte[] hash = MD5.Create().ComputeHash( inputBytes );
 
@@ -58,13 +57,13 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 			return sb.ToString();
 		}
 
-		protected byte[] GZip( byte[] inputBytes )
+		protected static byte[] GZip( byte[] inputBytes )
 		{
 			using(MemoryStream inStream = new MemoryStream(inputBytes))
 				return GZip( inStream );
 		}
 
-		protected byte[] GZip( Stream inStream )
+		protected static byte[] GZip( Stream inStream )
 		{
 			using(MemoryStream outStream = new MemoryStream())
 			{
@@ -74,26 +73,26 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 			}
 		}
 
-		protected void GZip( byte[] inputBytes, Stream outStream )
+		protected static void GZip( byte[] inputBytes, Stream outStream )
 		{
 			using(MemoryStream inStream = new MemoryStream(inputBytes))
 				GZip( inStream, outStream );
 		}
 
-		protected void GZip( Stream inStream, Stream outStream )
+		protected static void GZip( Stream inStream, Stream outStream )
 		{
 			using(GZipStream zipStream = new GZipStream(outStream, CompressionMode.Compress))
 				CopyStream(inStream, zipStream);
 		}
 		
 		
-		protected byte[] UnGZip( byte[] inputBytes )
+		protected static byte[] UnGZip( byte[] inputBytes )
 		{
 			using(MemoryStream inStream = new MemoryStream(inputBytes))
 				 return UnGZip( inStream );
 		}
 
-		protected byte[] UnGZip( Stream inStream )
+		protected static byte[] UnGZip( Stream inStream )
 		{
 			using(MemoryStream outStream = new MemoryStream())
 			{
@@ -103,19 +102,19 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 			}
 		}
 
-		protected void UnGZip( byte[] inputBytes, Stream outStream )
+		protected static void UnGZip( byte[] inputBytes, Stream outStream )
 		{
 			using(MemoryStream inStream = new MemoryStream(inputBytes))
 				UnGZip( inStream, outStream );
 		}
 
-		protected void UnGZip( Stream inStream, Stream outStream )
+		protected static void UnGZip( Stream inStream, Stream outStream )
 		{
 			using(GZipStream zipStream = new GZipStream(inStream, CompressionMode.Decompress))
 				CopyStream(zipStream, outStream);
 		}
 
-		protected void CopyStream(Stream input, Stream output)
+		protected static void CopyStream(Stream input, Stream output)
 		{
 			byte[] buffer = new byte[32768];
 			

@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetAudioRecordingVB20MsgV2(string streamName, bool on, ushort id)
-            : base(VB20Type.AudioRecording, (byte)2, id)
+            : base(VB20Type.SetAudioRecording, (byte)2, id)
         {
             StreamName = streamName;
             On = on;

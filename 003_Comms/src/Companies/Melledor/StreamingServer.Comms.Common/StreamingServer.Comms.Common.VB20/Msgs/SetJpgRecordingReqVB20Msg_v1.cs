@@ -19,7 +19,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetJpgRecordingVB20MsgV1(bool on, ushort id)
-            : base(VB20Type.JpgRecording, (byte)1, id)
+            : base(VB20Type.SetJpgRecording, (byte)1, id)
         {
             On = on;
         }

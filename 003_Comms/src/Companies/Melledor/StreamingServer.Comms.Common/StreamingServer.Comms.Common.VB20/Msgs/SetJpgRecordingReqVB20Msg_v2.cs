@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetJpgRecordingVB20MsgV2(string streamName, bool on, ushort id)
-            : base(VB20Type.JpgRecording, (byte)2, id)
+            : base(VB20Type.SetJpgRecording, (byte)2, id)
         {
             StreamName = streamName;
             On = on;

@@ -80,7 +80,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, byte speedNumerator, byte speedDenominator, ushort messageId)
-            : base(VB20Type.SetPlayBack, (byte)1, messageId)
+            : base(VB20Type.SetPlayback, (byte)1, messageId)
         {
             PlaybackMode = playbackMode;
             Year = year;

@@ -18,7 +18,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetVideoRecordingVB20MsgV1(bool on, ushort id)
-            : base(VB20Type.VideoRecording, (byte)1, id)
+            : base(VB20Type.SetVideoRecording, (byte)1, id)
         {
             On = on;
         }

@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetVideoRecordingVB20MsgV2(string streamName, bool on, ushort id)
-            : base(VB20Type.VideoRecording, (byte)2, id)
+            : base(VB20Type.SetVideoRecording, (byte)2, id)
         {
             StreamName = streamName;
             On = on;

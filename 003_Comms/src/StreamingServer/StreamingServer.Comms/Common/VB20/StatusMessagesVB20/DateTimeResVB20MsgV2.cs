@@ -28,7 +28,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DateTimeResVB20MsgV2(string streamName, bool ntpServerUsed, string dateString, ushort messageId) : 
-            base(VB20Type.DateTimeRes, 0x02, messageId)
+            base(VB20Type.GetDateTime, 0x02, messageId)
         {
             StreamName = streamName;
             NTPServerUsed = ntpServerUsed;

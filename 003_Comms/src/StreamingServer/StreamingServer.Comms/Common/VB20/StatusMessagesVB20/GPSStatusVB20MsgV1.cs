@@ -18,7 +18,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public GPSStatusVB20MsgV1(string status, ushort messageId) : 
-            base(VB20Type.GPSStatus, 0x01, messageId)
+            base(VB20Type.GPS, 0x01, messageId)
         {
             Status = status;
         }

@@ -27,7 +27,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public GPSStatusVB20MsgV2(string streamName, string status, ushort messageId) : 
-            base(VB20Type.GPSStatus, 0x02, messageId)
+            base(VB20Type.GPS, 0x02, messageId)
         {
             StreamName = streamName;
             Status = status;

@@ -2,12 +2,6 @@ using System.IO;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
-    public enum JpgRecordingStatus : byte
-    {
-        Recording = 0x01,
-        NotRecording = 0x02
-    }
-
     public class JpgRecordingStatusVB20MsgV1 : VB20Msg, IEncoderToServerMsg
     {
         internal JpgRecordingStatusVB20MsgV1(BinaryReader reader) : base(reader)

@@ -2,12 +2,6 @@ using System.IO;
 
 namespace Melledor.StreamingServer.Comms.Common.VB20
 {
-    public enum VideoRecordingStatus : byte
-    {
-        Recording = 0x01,
-        NotRecording = 0x00
-    }
-
     public class VideoRecordingStatusVB20MsgV1 : VB20Msg, IEncoderToServerMsg
     {
         internal VideoRecordingStatusVB20MsgV1(BinaryReader reader) : base(reader)

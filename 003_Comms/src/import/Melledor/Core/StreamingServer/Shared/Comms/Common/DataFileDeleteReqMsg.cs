@@ -44,7 +44,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="dataFilename">The name of the data file to delete</param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileDeleteReqVB20MsgV2(string streamName, DataFileType dataFileType, string dataFilename, ushort messageId)
-            : base(VB20Type.DataFileDeleteReq, 2, messageId)
+            : base(VB20Type.DataFileDelete, 2, messageId)
         {
             this.StreamName = streamName;
             DataFileType = dataFileType;
@@ -140,7 +140,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="dataFilename">The name of the data file to delete</param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileDeleteReqVB20MsgV1(DataFileType dataFileType, string dataFilename, ushort messageId)
-            : base(VB20Type.DataFileDeleteReq, 1, messageId)
+            : base(VB20Type.DataFileDelete, 1, messageId)
         {
             DataFileType = dataFileType;
             DataFileName = dataFilename;

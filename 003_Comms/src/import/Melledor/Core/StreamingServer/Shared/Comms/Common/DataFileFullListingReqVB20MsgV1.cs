@@ -23,7 +23,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             int length = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             this.StreamName = length > 0 ? Encoding.ASCII.GetString(reader.ReadBytes(length)) : string.Empty;
             DataFileType = (DataFileType) reader.ReadByte();
-            if (reader.BaseStream.Position != reader.BaseStream.Length)
+            if (reader.BaseStream.Length - reader.BaseStream.Position >= 28)
             {
                 StartDateTime = DateTime.ParseExact(Encoding.ASCII.GetString(reader.ReadBytes(14)), "ddMMyyyyHHmmss", null);
                 EndDateTime = DateTime.ParseExact(Encoding.ASCII.GetString(reader.ReadBytes(14)), "ddMMyyyyHHmmss", null);
@@ -88,7 +88,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="messageId">The ID of the loop message</param>
         /// <param name="camera">Camera instance id (not present in older ProtocolVersion, in this case null).</param>
         public DataFileFullListingReqVB20MsgV2(string streamName, DataFileType dataFileType, DateTime startDateTime, DateTime endDateTime, ushort messageId, byte? camera)
-            : base(VB20Type.DataFileFullListingReq, 2, messageId)
+            : base(VB20Type.DataFileFullListing, 2, messageId)
         {
             StreamName = streamName;
             DataFileType = dataFileType;
@@ -183,7 +183,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             : base(reader)
         {
             DataFileType = (DataFileType)reader.ReadByte();
-            if (reader.BaseStream.Position != reader.BaseStream.Length)
+            if (reader.BaseStream.Length - reader.BaseStream.Position >= 28)
             {
                 StartDateTime = DateTime.ParseExact(Encoding.ASCII.GetString(reader.ReadBytes(14)), "ddMMyyyyHHmmss", null);
                 EndDateTime = DateTime.ParseExact(Encoding.ASCII.GetString(reader.ReadBytes(14)), "ddMMyyyyHHmmss", null);
@@ -240,7 +240,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="messageId">The ID of the loop message</param>
         /// <param name="camera">Camera instance id (not present in older ProtocolVersion, in this case null).</param>
         public DataFileFullListingReqVB20MsgV1(DataFileType dataFileType, DateTime startDateTime, DateTime endDateTime, ushort messageId, byte? camera)
-            : base(VB20Type.DataFileFullListingReq, 1, messageId)
+            : base(VB20Type.DataFileFullListing, 1, messageId)
         {
             DataFileType = dataFileType;
             StartDateTime = startDateTime;

@@ -45,7 +45,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// </summary>
         /// <param name="msg">The server specific version of this message.</param>
         public DataFileFullListingResVB20MsgV2(string streamName, DataFileFullListingResVB20MsgV1 msg)
-            : base(VB20Type.DataFileFullListingRes, 2, msg.ID)
+            : base(VB20Type.DataFileFullListing, 2, msg.ID)
         {
             this.StreamName = streamName;
             DataFileType = msg.DataFileType;
@@ -74,7 +74,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="fileListing"></param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileFullListingResVB20MsgV2(string streamName, DataFileType dataFileType, string[] fileListing, ushort messageId)
-            : base(VB20Type.DataFileFullListingRes, 2, messageId)
+            : base(VB20Type.DataFileFullListing, 2, messageId)
         {
             StreamName = streamName;
             DataFileType = dataFileType;
@@ -212,7 +212,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="fileListing"></param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileFullListingResVB20MsgV1(DataFileType dataFileType, string[] fileListing, ushort messageId)
-            : base(VB20Type.DataFileFullListingRes, 1, messageId)
+            : base(VB20Type.DataFileFullListing, 1, messageId)
         {
             DataFileType = dataFileType;
             FileListing = fileListing;

@@ -50,7 +50,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="dataFileType">The type of data file requested (beginning or the end of a certain date)</param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileListingReqVB20MsgV2(string streamName, DataFileType dataFileType, ushort messageId)
-            : base(VB20Type.DataFileListingReq, 2, messageId)
+            : base(VB20Type.DataFileListing, 2, messageId)
         {
             this.StreamName = streamName;
             DataFileType = dataFileType;
@@ -135,7 +135,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="dataFileType">The type of data file requested (beginning or the end of a certain date)</param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileListingReqVB20MsgV1(DataFileType dataFileType, ushort messageId)
-            : base(VB20Type.DataFileListingReq, 1, messageId)
+            : base(VB20Type.DataFileListing, 1, messageId)
         {
             DataFileType = dataFileType;
         }

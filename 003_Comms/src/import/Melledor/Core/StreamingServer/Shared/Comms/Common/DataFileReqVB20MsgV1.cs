@@ -54,7 +54,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         /// <param name="dataFilename">The name of the data file to receive</param>
         /// <param name="messageId">The ID of the loop message</param>
         public DataFileReqVB20MsgV2(string streamName, DataFileType dataFileType, string dataFilename, ushort messageId)
-            : base(VB20Type.DataFileReq, 2, messageId)
+            : base(VB20Type.DataFile, 2, messageId)
         {
             this.StreamName = streamName;
             DataFileType = dataFileType;
