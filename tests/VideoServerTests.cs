@@ -67,6 +67,10 @@ namespace DesktopCapture.Tests
 				Assert.Equal(pixels, Read(data, size));
 				Assert.True(textReader.ReadText(out string text));
 				Assert.Equal("camera 1", text);
+				string longest = new string('x', 4096);
+				Assert.True(textWriter.SendText(longest));
+				Assert.True(textReader.ReadText(out text));
+				Assert.Equal(longest, text);
 
 				Assert.True(imageWriter.Clear());
 				Assert.True(textWriter.Clear());

@@ -134,6 +134,7 @@ namespace V264Filters.Interop
 						return;
 					_stream = stream;
 					_connected = true;
+					Console.Error.WriteLine("DEBUGCONNECTED cb=" + (_callback == null ? "null" : _callback.GetType().ToString()));
 					Report(() => _callback?.Status(ConnectionStatus.Connected, SendStatus.StopSending));
 				}
 
@@ -144,8 +145,9 @@ namespace V264Filters.Interop
 				while ((message = Read(stream)) != null)
 					Dispatch(session, message);
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Console.Error.WriteLine("DEBUGCONN " + ex);
 				// No server, a timeout, a broken connection or Stop(): all end in a disconnect below.
 			}
 			finally
@@ -211,8 +213,9 @@ namespace V264Filters.Interop
 			{
 				callback();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				Console.Error.WriteLine("DEBUGCB " + ex);
 			}
 		}
 

@@ -705,7 +705,7 @@ namespace Melledor.VideoServer
                     // size of data
                     Int32 totalSize = Marshal.ReadInt32(textPlusHeaderPtr);
                     //validate package size
-                    if ( totalSize >= 0 && totalSize < MAX_TEXTBYTECOUNT)
+                    if ( totalSize >= 0 && totalSize <= MAX_TEXTBYTECOUNT)
                     {
                         // advance to the text data
                         textPlusHeaderPtr = new IntPtr(((Int64)textPlusHeaderPtr) + 4);

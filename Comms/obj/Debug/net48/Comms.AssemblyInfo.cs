@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Melledor.StreamingServer.Comms")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+dbcaba89a6416661d06ee9669f781d06c0ce9525")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+6bb36f09b57f3b45664358f39c391de7273c319b")]
 [assembly: System.Reflection.AssemblyProductAttribute("Melledor.StreamingServer.Comms")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Melledor.StreamingServer.Comms")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
