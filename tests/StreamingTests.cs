@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,6 +18,8 @@ namespace DesktopCapture.Tests
 	/// <summary>
 	/// The encoder streaming to a server: the program's own Encoder (its V264 TCP sender) against a
 	/// test-local listener that plays the Streaming Server with the comms library's factories.
+	/// The encoder creates its owner's handle (SetNotifyWindow), so the sender's callbacks reach the
+	/// events through BeginInvoke: the waits pump this thread's messages, as the main form's loop does.
 	/// </summary>
 	public class StreamingTests : IDisposable
 	{
@@ -81,7 +84,7 @@ namespace DesktopCapture.Tests
 			_encoder.StartCapture(TestProfile(port));
 
 			Assert.Equal(EncoderStatus.Encoding, _encoder.EncoderStatus);
-			Assert.False(_statuses.TryTake(out _, 1000), "no status change expected");
+			Assert.False(Take(_statuses, out _, 1000), "no status change expected");
 			Assert.Equal(ConnectionStatus.Disconnected, _encoder.ConnectionStatus);
 			Assert.False(_encoder.SendMessage(new DataSaverPtMsgV1(true)));
 		}
@@ -94,7 +97,7 @@ namespace DesktopCapture.Tests
 
 			var dataSaver = new DataSaverPtMsgV1(true);
 			Send(server, dataSaver);
-			Assert.True(_messages.TryTake(out byte[] received, Timeout), "MessageReceived not raised");
+			Assert.True(Take(_messages, out byte[] received, Timeout), "MessageReceived not raised");
 			Assert.Equal(dataSaver.GetAsBytes(), received);
 			Assert.True(Assert.IsType<DataSaverPtMsgV1>(PassthroughMsg.EncoderCreate(received)).Enabled);
 
@@ -121,11 +124,11 @@ namespace DesktopCapture.Tests
 			Assert.Equal(320, Assert.IsType<PTTDataMsg>(Receive(server)).Payload.Length);
 
 			Send(server, new PTTStatusMsg(PTTStatus.Busy));
-			Assert.True(_pttStatuses.TryTake(out PushToTalkStatus pttStatus, Timeout), "PTTStatus not raised");
+			Assert.True(Take(_pttStatuses, out PushToTalkStatus pttStatus, Timeout), "PTTStatus not raised");
 			Assert.Equal(PushToTalkStatus.Busy, pttStatus);
 
 			Send(server, new PTTDataMsg(new byte[] { 1, 2, 3 }));
-			Assert.True(_pttMessages.TryTake(out byte[] audio, Timeout), "PTTMessageReceived not raised");
+			Assert.True(Take(_pttMessages, out byte[] audio, Timeout), "PTTMessageReceived not raised");
 			Assert.Equal(new byte[] { 1, 2, 3 }, audio);
 		}
 
@@ -153,9 +156,23 @@ namespace DesktopCapture.Tests
 
 		private void ExpectStatus(ConnectionStatus connection, SendStatus send)
 		{
-			Assert.True(_statuses.TryTake(out ServerStatusEventArgs status, Timeout), "ServerStatusChanged not raised");
+			Assert.True(Take(_statuses, out ServerStatusEventArgs status, Timeout), "ServerStatusChanged not raised");
 			Assert.Equal(connection, status.ConnectionStatus);
 			Assert.Equal(send, status.SendStatus);
+		}
+
+		/// <summary>Waits for an event's item, pumping the messages that carry the events here.</summary>
+		private static bool Take<T>(BlockingCollection<T> items, out T item, int timeout)
+		{
+			Stopwatch watch = Stopwatch.StartNew();
+			do
+			{
+				Application.DoEvents();
+				if (items.TryTake(out item, 10))
+					return true;
+			}
+			while (watch.ElapsedMilliseconds < timeout);
+			return false;
 		}
 
 		private static void Send(NetworkStream stream, CommsMsg message)

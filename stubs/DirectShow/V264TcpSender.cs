@@ -134,7 +134,6 @@ namespace V264Filters.Interop
 						return;
 					_stream = stream;
 					_connected = true;
-					Console.Error.WriteLine("DEBUGCONNECTED cb=" + (_callback == null ? "null" : _callback.GetType().ToString()));
 					Report(() => _callback?.Status(ConnectionStatus.Connected, SendStatus.StopSending));
 				}
 
@@ -145,9 +144,8 @@ namespace V264Filters.Interop
 				while ((message = Read(stream)) != null)
 					Dispatch(session, message);
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				Console.Error.WriteLine("DEBUGCONN " + ex);
 				// No server, a timeout, a broken connection or Stop(): all end in a disconnect below.
 			}
 			finally
@@ -167,6 +165,7 @@ namespace V264Filters.Interop
 
 		private void Dispatch(int session, byte[] message)
 		{
+			CommsMsg answer = null;
 			lock (_lock)
 			{
 				if (session != _session)
@@ -190,7 +189,7 @@ namespace V264Filters.Interop
 						Report(() => _callback?.Status(ConnectionStatus.Connected, SendStatus.StopSending));
 						break;
 					case PingMsg ping when !ping.IsResponse:
-						Write(new PingMsg(ping.Id, true));
+						answer = new PingMsg(ping.Id, true);
 						break;
 					case PTTStatusMsg status:
 						Report(() => _pushToTalkCallback?.Status((PushToTalkStatus)status.PTTStatus));
@@ -204,6 +203,10 @@ namespace V264Filters.Interop
 						break;
 				}
 			}
+
+			// Written outside _lock, so that a slow write never holds up Stop().
+			if (answer != null)
+				Write(answer);
 		}
 
 		/// <summary>Runs a callback, keeping the reader alive whatever it throws. Called under _lock.</summary>
@@ -213,9 +216,8 @@ namespace V264Filters.Interop
 			{
 				callback();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				Console.Error.WriteLine("DEBUGCB " + ex);
 			}
 		}
 
