@@ -162,7 +162,7 @@ namespace DesktopCapture.Tests
 		}
 
 		/// <summary>Waits for an event's item, pumping the messages that carry the events here.</summary>
-		private static bool Take<T>(BlockingCollection<T> items, out T item, int timeout)
+		internal static bool Take<T>(BlockingCollection<T> items, out T item, int timeout)
 		{
 			Stopwatch watch = Stopwatch.StartNew();
 			do
@@ -175,14 +175,14 @@ namespace DesktopCapture.Tests
 			return false;
 		}
 
-		private static void Send(NetworkStream stream, CommsMsg message)
+		internal static void Send(NetworkStream stream, CommsMsg message)
 		{
 			byte[] bytes = message.GetAsBytes(true);
 			stream.Write(bytes, 0, bytes.Length);
 		}
 
 		/// <summary>Reads one framed message and parses it as the server does.</summary>
-		private static CommsMsg Receive(NetworkStream stream)
+		internal static CommsMsg Receive(NetworkStream stream)
 		{
 			byte[] prefix = ReadExactly(stream, 4);
 			byte[] bytes = ReadExactly(stream, IPAddress.NetworkToHostOrder(BitConverter.ToInt32(prefix, 0)));
