@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Melledor.StreamingServer.Comms.Common.Passthrough;
 using Melledor.StreamingServer.Comms.Common.VB20;
@@ -64,10 +63,10 @@ namespace DesktopCapture.Tests
 		[Fact]
 		public void ServerMessagesReachTheEngineAndTheChannel()
 		{
-			Task<TcpClient> accept = _listener.AcceptTcpClientAsync();
 			_form.Start(true);
-			WaitFor(() => accept.IsCompleted, "the encoder did not connect");
-			NetworkStream server = accept.Result.GetStream();
+			WaitFor(() => _listener.Pending(), "the encoder did not connect");
+			TcpClient client = _listener.AcceptTcpClient();
+			NetworkStream server = client.GetStream();
 			Assert.IsType<StreamIdMsg>(StreamingTests.Receive(server));
 
 			StreamingTests.Send(server, new DataSaverPtMsgV1(true));
@@ -80,7 +79,7 @@ namespace DesktopCapture.Tests
 
 			StreamingTests.Send(server, new TriggeredEventVB20MsgV1(DateTime.Now, TriggeredEventTypes.IO, "input 1", "alarm", "", "stream", 1));
 			WaitFor(() => ((VideoChannel)Channel).EventRecording, "the triggered event did not reach the channel");
-			accept.Result.Close();
+			client.Close();
 		}
 
 		[Fact]

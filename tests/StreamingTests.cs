@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Melledor.StreamingServer.Comms.Common;
 using Melledor.StreamingServer.Comms.Common.Passthrough;
@@ -145,10 +144,14 @@ namespace DesktopCapture.Tests
 
 		private NetworkStream StartAndAccept(int port)
 		{
-			Task<TcpClient> accept = _listener.AcceptTcpClientAsync();
 			_encoder.StartCapture(TestProfile(port));
-			Assert.True(accept.Wait(Timeout), "the encoder did not connect");
-			_server = accept.Result;
+			Stopwatch watch = Stopwatch.StartNew();
+			while (!_listener.Pending())
+			{
+				Assert.True(watch.ElapsedMilliseconds < Timeout, "the encoder did not connect");
+				System.Threading.Thread.Sleep(10);
+			}
+			_server = _listener.AcceptTcpClient();
 			NetworkStream stream = _server.GetStream();
 			stream.ReadTimeout = Timeout;
 			return stream;

@@ -18,7 +18,6 @@ namespace V264Filters.Interop
 {
 	public class V264TcpSender : StandInFilter, IV264TcpSender, IPassThrough3, IPushToTalk
 	{
-		private const int ConnectTimeoutMs = 5000;
 		private const int MaxMessageLength = 16 * 1024 * 1024;
 		private const int E_FAIL = unchecked((int)0x80004005);
 		private const int VFW_E_NOT_CONNECTED = unchecked((int)0x80040209);
@@ -121,10 +120,7 @@ namespace V264Filters.Interop
 					_client = client;
 				}
 
-				IAsyncResult connect = client.BeginConnect(Host, Port, null, null);
-				if (!connect.AsyncWaitHandle.WaitOne(ConnectTimeoutMs))
-					throw new TimeoutException();
-				client.EndConnect(connect);
+				client.Connect(Host, Port);
 				client.NoDelay = NoDelay;
 
 				NetworkStream stream = client.GetStream();
