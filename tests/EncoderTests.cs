@@ -144,5 +144,26 @@ namespace DesktopCapture.Tests
 				new[] { on.intel_min_quant, on.intel_max_quant, on.x264_min_quant, on.x264_max_quant });
 			Assert.Equal(new[] { 0, 0, 0, 69 }, new[] { off.intel_min_quant, off.intel_max_quant, off.x264_min_quant, off.x264_max_quant });
 		}
+
+		[Theory]
+		[InlineData(@"@device:sw:melledor\bmpsource", "Melledor Shared Memory Source", true, typeof(BMPSource))]
+		[InlineData("", "melledor yv12 source", false, typeof(YV12Source))]
+		[InlineData("", "Shared Memory", true, typeof(SMSource))]
+		[InlineData("", "Shared Memory", false, null)]
+		[InlineData("", "", true, null)]
+		public void VideoDeviceIsFoundByPathThenNameThenPartialName(string path, string name, bool allowPartialNameMatch, Type expected)
+		{
+			IBaseFilter filter = DsUtility.GetVideoDeviceFilter(path, name, allowPartialNameMatch);
+
+			Assert.Equal(expected, filter == null ? null : filter.GetType());
+		}
+
+		[Fact]
+		public void MediaSubTypesAreNamed()
+		{
+			Assert.Equal("RGB32", DsUtility.GetMediaSubTypeString(MediaSubType.RGB32));
+			Assert.Equal("YV12", DsUtility.GetMediaSubTypeString(new Guid("32315659-0000-0010-8000-00aa00389b71")));
+			Assert.Equal(Guid.Empty.ToString(), DsUtility.GetMediaSubTypeString(Guid.Empty));
+		}
 	}
 }
