@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -48,16 +47,9 @@ namespace DesktopCapture.Tests
 			get { return (IVideoChannel)typeof(MainForm).GetField("_channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form); }
 		}
 
-		/// <summary>Waits for a condition, pumping the messages that carry the engine's events to the form.</summary>
 		private static void WaitFor(Func<bool> condition, string what)
 		{
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!condition())
-			{
-				Assert.True(watch.ElapsedMilliseconds < 5000, what);
-				Application.DoEvents();
-				System.Threading.Thread.Sleep(10);
-			}
+			Assert.True(StreamingTests.Pump(condition, 5000), what);
 		}
 
 		[Fact]

@@ -145,12 +145,7 @@ namespace DesktopCapture.Tests
 		private NetworkStream StartAndAccept(int port)
 		{
 			_encoder.StartCapture(TestProfile(port));
-			Stopwatch watch = Stopwatch.StartNew();
-			while (!_listener.Pending())
-			{
-				Assert.True(watch.ElapsedMilliseconds < Timeout, "the encoder did not connect");
-				System.Threading.Thread.Sleep(10);
-			}
+			Assert.True(Pump(() => _listener.Pending(), Timeout), "the encoder did not connect");
 			_server = _listener.AcceptTcpClient();
 			NetworkStream stream = _server.GetStream();
 			stream.ReadTimeout = Timeout;
@@ -167,15 +162,24 @@ namespace DesktopCapture.Tests
 		/// <summary>Waits for an event's item, pumping the messages that carry the events here.</summary>
 		internal static bool Take<T>(BlockingCollection<T> items, out T item, int timeout)
 		{
+			T taken = default(T);
+			bool found = Pump(() => items.TryTake(out taken), timeout);
+			item = taken;
+			return found;
+		}
+
+		/// <summary>Waits for a condition, pumping this thread's messages as the main form's loop does.</summary>
+		internal static bool Pump(Func<bool> condition, int timeout)
+		{
 			Stopwatch watch = Stopwatch.StartNew();
-			do
+			while (!condition())
 			{
+				if (watch.ElapsedMilliseconds >= timeout)
+					return false;
 				Application.DoEvents();
-				if (items.TryTake(out item, 10))
-					return true;
+				System.Threading.Thread.Sleep(10);
 			}
-			while (watch.ElapsedMilliseconds < timeout);
-			return false;
+			return true;
 		}
 
 		internal static void Send(NetworkStream stream, CommsMsg message)

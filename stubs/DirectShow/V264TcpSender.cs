@@ -142,7 +142,7 @@ namespace V264Filters.Interop
 			}
 			catch (Exception)
 			{
-				// No server, a timeout, a broken connection or Stop(): all end in a disconnect below.
+				// No server, a broken connection or Stop(): all end in a disconnect below.
 			}
 			finally
 			{
