@@ -113,6 +113,28 @@ namespace DesktopCapture.Tests
 		}
 
 		[Fact]
+		public void CaptureWithAnAudioDeviceRunsTheAmrEncoderAndCapturesAgainAfterStop()
+		{
+			Profile profile = CreateProfile();
+			profile.AudioSourceType = SourceType.Device;
+			profile.AudioDeviceName = "Stand-in Microphone";
+			profile.AudioMode = 7;
+			profile.AudioBitrate = 12200;
+
+			_encoder.StartCapture(profile);
+			AMREncoderFilter amrEncoder = Filter<AMREncoderFilter>(profile);
+			Assert.Equal(EncoderStatus.Encoding, _encoder.EncoderStatus);
+			Assert.Equal(new[] { 7, 12200 }, new[] { amrEncoder.AMRMode, amrEncoder.Bitrate });
+			Assert.True(amrEncoder.Running);
+
+			_encoder.Stop();
+			Assert.False(amrEncoder.Running);
+			_encoder.StartCapture(profile);
+			Assert.Equal(EncoderStatus.Encoding, _encoder.EncoderStatus);
+			Assert.True(Filter<AMREncoderFilter>(profile).Running);
+		}
+
+		[Fact]
 		public void StopReleasesTheGraph()
 		{
 			Profile profile = CreateProfile();

@@ -98,6 +98,7 @@ namespace DesktopCapture.Tests
 			Profile profile = Program.LoadProfile(Path.Combine(Path.GetDirectoryName(typeof(Profile).Assembly.Location), "SampleProfile.xml"));
 
 			Assert.Equal("Melledor Shared Memory Source", profile.VideoDeviceName);
+			Assert.Equal("Stand-in Microphone", profile.AudioDeviceName);
 			Assert.Equal("127.0.0.1", profile.OutputServerHost);
 			Assert.Equal(8000, profile.OutputServerPort);
 			Assert.IsType<MelledorSourceController>(profile.Controller);

@@ -1,7 +1,7 @@
 // Stand-in for Windows DirectShow as the DirectShowLib wrapper exposes it: only the types and members that
-// DesktopCapture's Encoder, Profile and DsUtility call. Plain: COM classes are managed classes and calls
-// answer S_OK. The filter graph keeps the filters added to it and runs and stops them with itself, as
-// DirectShow does. Device enumeration lists the Melledor shared-memory, bitmap and YV12 sources and one
+// DesktopCapture's Encoder, Profile and DsUtility call. Plain: COM classes are managed classes (but for those
+// that ComClassFactory makes) and calls answer S_OK. The filter graph keeps the filters added to it and runs
+// and stops them with itself, as DirectShow does. Device enumeration lists the Melledor shared-memory, bitmap and YV12 sources and one
 // audio capture device (stand-ins for devices; they capture nothing).
 using System;
 using System.Collections.Generic;
@@ -146,20 +146,26 @@ namespace DirectShowLib
 	#endregion
 
 	#region Interfaces
+	[ComImport, Guid("56a86897-0ad4-11ce-b03a-0020af0ba770"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IReferenceClock
 	{
 	}
 
+	[ComImport, Guid("56a86899-0ad4-11ce-b03a-0020af0ba770"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IMediaFilter
 	{
+		[PreserveSig]
 		int Stop();
+		[PreserveSig]
 		int Run(long tStart);
+		[PreserveSig]
 		int SetSyncSource(IReferenceClock clock);
 	}
 
-	[Guid("56a86895-0ad4-11ce-b03a-0020af0ba770")]
+	[ComImport, Guid("56a86895-0ad4-11ce-b03a-0020af0ba770"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IBaseFilter : IMediaFilter
 	{
+		[PreserveSig]
 		int JoinFilterGraph(IGraphBuilder graph, string name);
 	}
 
@@ -185,8 +191,10 @@ namespace DirectShowLib
 		int GetAllocatorProperties(AllocatorProperties properties);
 	}
 
+	[ComImport, Guid("56a868a9-0ad4-11ce-b03a-0020af0ba770"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IGraphBuilder
 	{
+		[PreserveSig]
 		int AddFilter(IBaseFilter filter, string name);
 	}
 
@@ -380,6 +388,15 @@ namespace DirectShowLib
 		{
 			if (filter == null)
 				return DsError.E_POINTER;
+
+			// The graph holds its own reference, as DirectShow's does: the creator of a COM filter may release
+			// its wrapper once the filter is added. Mono hands back the stand-in's object behind the wrapper.
+			if (Marshal.IsComObject(filter))
+			{
+				IntPtr unknown = Marshal.GetIUnknownForObject(filter);
+				filter = (IBaseFilter)Marshal.GetObjectForIUnknown(unknown);
+				Marshal.Release(unknown);
+			}
 
 			Filters.Add(filter);
 			return filter.JoinFilterGraph(this, name);

@@ -3,6 +3,7 @@
 // parameters given to them. The Melledor sources (ISMSource, IBMPSource, IYV12Source) are the devices that
 // the DirectShow stand-in lists. The TCP sender, which does real network work, is in V264TcpSender.cs.
 using System;
+using System.Runtime.InteropServices;
 using DirectShowLib;
 using Melledor.Encoder.DirectShow;
 
@@ -129,9 +130,12 @@ namespace V264Filters.Interop
 		int SetFrameRate(int fps);
 	}
 
+	[ComImport, Guid("f9c4a2e7-b8c4-413c-ae33-a5be930f519d"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
 	public interface IAMREncoder
 	{
+		[PreserveSig]
 		int put_AMRMode(int mode);
+		[PreserveSig]
 		int put_Bitrate(int bitrate);
 	}
 
@@ -176,8 +180,14 @@ namespace V264Filters.Interop
 	{
 	}
 
+	/// <summary>The AMR encoder's COM class, as Encoder creates it: its object is an <see cref="AMREncoderFilter"/> (see ComClassFactory).</summary>
+	[ComImport, Guid("c0f0308b-2c6b-4365-962d-8b548f5f9a44")]
+	public class AMREncoder
+	{
+	}
+
 	/// <summary>Plain AMR encoder: keeps its parameters.</summary>
-	public class AMREncoder : StandInFilter, IAMREncoder
+	public class AMREncoderFilter : StandInFilter, IAMREncoder
 	{
 		public int AMRMode { get; private set; }
 		public int Bitrate { get; private set; }
