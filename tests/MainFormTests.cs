@@ -20,18 +20,19 @@ namespace DesktopCapture.Tests
 	{
 		private readonly TcpListener _listener = new TcpListener(IPAddress.Loopback, 0);
 		private readonly string _profileFile = Path.Combine(Path.GetTempPath(), "MainFormTests" + Guid.NewGuid().ToString("N") + ".xml");
+		private readonly Profile _profile;
 		private readonly MainForm _form;
 		private readonly SharedMemoryManager _reader = new SharedMemoryManager("melledor");
 
 		public MainFormTests()
 		{
 			_listener.Start();
-			Profile profile = new Profile("form")
+			_profile = new Profile("form")
 			{
 				VideoDeviceName = "Melledor Shared Memory Source", VideoDeviceWidth = 64, VideoDeviceHeight = 48, EncodingFramerate = 10,
 				OutputServerPort = ((IPEndPoint)_listener.LocalEndpoint).Port, OutputStreamId = "1",
 			};
-			_form = new MainForm(profile, _profileFile);
+			_form = new MainForm(_profile, _profileFile);
 		}
 
 		public void Dispose()
@@ -45,6 +46,11 @@ namespace DesktopCapture.Tests
 		private IVideoChannel Channel
 		{
 			get { return (IVideoChannel)typeof(MainForm).GetField("_channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form); }
+		}
+
+		private ListBox Messages
+		{
+			get { return (ListBox)typeof(MainForm).GetField("_messageList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form); }
 		}
 
 		private static void WaitFor(Func<bool> condition, string what)
@@ -72,6 +78,17 @@ namespace DesktopCapture.Tests
 			StreamingTests.Send(server, new TriggeredEventVB20MsgV1(DateTime.Now, TriggeredEventTypes.IO, "input 1", "alarm", "", "stream", 1));
 			WaitFor(() => ((VideoChannel)Channel).EventRecording, "the triggered event did not reach the channel");
 			client.Close();
+		}
+
+		[Fact]
+		public void StartWithAnUnknownDeviceShowsTheEncodersMessageAlone()
+		{
+			_profile.VideoDeviceName = "No Such Camera";
+
+			_form.Start(false);
+
+			Assert.Equal("Unable to find specified video device.", Messages.Items[Messages.Items.Count - 1]);
+			Assert.False(Channel.Started);
 		}
 
 		[Fact]

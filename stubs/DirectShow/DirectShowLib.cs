@@ -1,8 +1,8 @@
 // Stand-in for Windows DirectShow as the DirectShowLib wrapper exposes it: only the types and members that
 // DesktopCapture's Encoder, Profile and DsUtility call. Plain: COM classes are managed classes (but for those
 // that ComClassFactory makes) and calls answer S_OK. The filter graph keeps the filters added to it and runs
-// and stops them with itself, as DirectShow does. Device enumeration lists the Melledor shared-memory, bitmap and YV12 sources and one
-// audio capture device (stand-ins for devices; they capture nothing).
+// and stops them with itself, as DirectShow does. Device enumeration lists the Melledor shared-memory, bitmap
+// and YV12 sources and one audio capture device (stand-ins for devices; they capture nothing).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;

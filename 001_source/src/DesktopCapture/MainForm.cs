@@ -117,7 +117,7 @@ namespace DesktopCapture
 			}
 			catch (EncoderException ex)
 			{
-				ShowMessage(String.Format("{0}: {1}", ex.Message, ex.InnerException == null ? "" : ex.InnerException.Message));
+				ShowMessage(ex.InnerException == null ? ex.Message : String.Format("{0}: {1}", ex.Message, ex.InnerException.Message));
 			}
 			ShowSource();
 		}
