@@ -78,6 +78,15 @@ namespace DesktopCapture.Tests
 			MsgAssert.RoundTrip(msgCase);
 		}
 
+		[Theory]
+		[InlineData(12, "SocketBytesPtMsgV2: Bytes=12")]
+		[InlineData(13, "SocketBytesPtMsgV2: servicenumber=1 cmd=2 target=3 myid=4 Bytes=13")]
+		public void SocketBytesV2ReadsItsHeaderOnlyWhenItIsWhole(int length, string expected)
+		{
+			byte[] bytes = new byte[] { 0, 0, 0, 1, 2, 0, 0, 0, 3, 0, 0, 0, 4 }.Take(length).ToArray();
+			Assert.Equal(expected, PassthroughMsg.ClientCreate(new SocketBytesPtMsgV2(bytes).GetAsBytes()).ToString());
+		}
+
 		public static IEnumerable<object[]> BadPassthroughBytes()
 		{
 			byte[] signal = new SignalStrengthResPtMsgV1(11, 22, 33, 87).GetAsBytes();

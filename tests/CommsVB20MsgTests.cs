@@ -182,6 +182,14 @@ namespace DesktopCapture.Tests
 			MsgAssert.RoundTrip(msgCase);
 		}
 
+		[Fact]
+		public void SetDateTimeWithoutEncoderIdIsWrittenAgainWithAnEmptyOne()
+		{
+			byte[] bytes = new SetDateTimeVB20MsgV1(true, 24, 2, 29, 23, 59, 58, Id, 2, "").GetAsBytes();
+			CommsMsg received = VB20Msg.EncoderCreate(bytes.Take(bytes.Length - 1).ToArray());
+			Assert.Equal(bytes, received.GetAsBytes());
+		}
+
 		public static IEnumerable<object[]> ChecksummedMessages()
 		{
 			yield return Encoder(new SetConfigFileReqVB20MsgV1(ConfigFileType.Record, Payload, Id));

@@ -63,7 +63,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 
         public override string ToString()
         {
-            return this.SocketBytes != null && this.SocketBytes.Length >= 10 ? string.Format("SocketBytesPtMsgV2: servicenumber={0} cmd={1} target={2} myid={3} Bytes={4}", (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 0)), (object)this.SocketBytes[4], (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 5)), (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 9)), this.SocketBytes == null ? (object)0 : (object)this.SocketBytes.Length) : string.Format("SocketBytesPtMsgV2: Bytes={0}", this.SocketBytes == null ? (object)0 : (object)this.SocketBytes.Length);
+            return this.SocketBytes != null && this.SocketBytes.Length >= 13 ? string.Format("SocketBytesPtMsgV2: servicenumber={0} cmd={1} target={2} myid={3} Bytes={4}", (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 0)), (object)this.SocketBytes[4], (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 5)), (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 9)), this.SocketBytes == null ? (object)0 : (object)this.SocketBytes.Length) : string.Format("SocketBytesPtMsgV2: Bytes={0}", this.SocketBytes == null ? (object)0 : (object)this.SocketBytes.Length);
         }
     }
 }

@@ -48,6 +48,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             catch
             {
                 // Ignore encoder ID bytes
+                EncoderId = "";
             }
         }
 
