@@ -118,7 +118,7 @@ namespace DesktopCapture.Tests
 
 	public class CommsEncoderMsgTests
 	{
-		private const string Create = "EncoderMsg.Create";
+		private const string FactoryName = "EncoderMsg.Create";
 
 		public static IEnumerable<object[]> EncoderMessages()
 		{
@@ -151,13 +151,13 @@ namespace DesktopCapture.Tests
 			};
 			foreach (CommsMsg message in messages)
 			{
-				yield return new object[] { new MsgCase(message, Create, create) };
+				yield return new object[] { new MsgCase(message, FactoryName, create) };
 			}
 
 			// bytes of the other families are handed on to their own factories
-			yield return new object[] { new MsgCase(new SnapshotReqPtMsgV2("cam-01"), Create, create, "passthrough") };
-			yield return new object[] { new MsgCase(new SetAlarmOutputVB20MsgV4("cam-01", 2, true, 30, 0x1234), Create, create, "VB20") };
-			yield return new object[] { new MsgCase(new AlertServerMsg((byte)'E', "enc-7", new byte[] { 0x10, 0x2C, 0x30 }), Create, create, "alert server") };
+			yield return new object[] { new MsgCase(new SnapshotReqPtMsgV2("cam-01"), FactoryName, create, "passthrough") };
+			yield return new object[] { new MsgCase(new SetAlarmOutputVB20MsgV4("cam-01", 2, true, 30, 0x1234), FactoryName, create, "VB20") };
+			yield return new object[] { new MsgCase(new AlertServerMsg((byte)'E', "enc-7", new byte[] { 0x10, 0x2C, 0x30 }), FactoryName, create, "alert server") };
 		}
 
 		[Theory]
