@@ -191,10 +191,9 @@ static class Reader
 			{
 				using (var scalar = new ScalarShim())
 				{
-					int result = scalar.Scale(
+					Assert.Equal(0, scalar.Scale(
 						new AvImage(SharedMemoryFourCC.RGB32, 4, 4, sourceHandle.AddrOfPinnedObject(), 16),
-						new AvImage(SharedMemoryFourCC.RGB32, 2, 2, destHandle.AddrOfPinnedObject(), 8));
-					Assert.Equal(0, result);
+						new AvImage(SharedMemoryFourCC.RGB32, 2, 2, destHandle.AddrOfPinnedObject(), 8)));
 				}
 			}
 			finally
