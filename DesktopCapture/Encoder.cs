@@ -887,8 +887,7 @@ namespace DesktopCapture
                 }
             }
 
-            IntPtr ptr = new IntPtr(_encoderInstanceId);
-            hr = _mediaEventEx.SetNotifyWindow(_parent.Handle, Encoder.WM_GRAPHNOTIFY, ptr);
+            hr = _mediaEventEx.SetNotifyWindow(_parent.Handle, Encoder.WM_GRAPHNOTIFY, new IntPtr(_encoderInstanceId));
             if (hr < 0)
                 this.ThrowEncoderException("SetNotifyWindow failed.", hr);
 
