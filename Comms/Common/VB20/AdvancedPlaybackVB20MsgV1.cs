@@ -60,7 +60,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 		/// <param name="streamName">The encoder the advanced playback applies to</param>
 		/// <param name="playbackMode">The advanced playback mode</param>
 		/// <param name="datetime">The date and time</param>
-		public AdvancedPlaybackVB20MsgV1(string streamName, AdvancedPlaybackMode playbackMode, DateTime datetime) : this(streamName, playbackMode, datetime, (byte)0)
+		public AdvancedPlaybackVB20MsgV1(string streamName, AdvancedPlaybackMode playbackMode, DateTime datetime) : this(streamName, playbackMode, datetime, 0)
 		{
 
 		}

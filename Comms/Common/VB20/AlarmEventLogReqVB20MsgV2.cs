@@ -12,8 +12,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
             int streamLength = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             this.StreamName = streamLength > 0 ? Encoding.ASCII.GetString(reader.ReadBytes((int)Math.Min(streamLength, reader.BaseStream.Length - reader.BaseStream.Position))) : String.Empty;
-            this.StartDateTime = new DateTime(IPAddress.NetworkToHostOrder(reader.ReadInt16()), (int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
-            this.EndDateTime = new DateTime(IPAddress.NetworkToHostOrder(reader.ReadInt16()), (int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte(), (int)reader.ReadByte());
+            this.StartDateTime = new DateTime(IPAddress.NetworkToHostOrder(reader.ReadInt16()), reader.ReadByte(), reader.ReadByte(), reader.ReadByte(), reader.ReadByte(), reader.ReadByte());
+            this.EndDateTime = new DateTime(IPAddress.NetworkToHostOrder(reader.ReadInt16()), reader.ReadByte(), reader.ReadByte(), reader.ReadByte(), reader.ReadByte(), reader.ReadByte());
         }
 
         public AlarmEventLogReqVB20MsgV2(string streamName)
