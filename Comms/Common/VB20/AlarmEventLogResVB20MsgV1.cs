@@ -11,8 +11,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             : base(reader)
         {
             byte[] remainingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
-            string[] alarmEventLogList = Encoding.Default.GetString(UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            this.AlarmEventLogList = alarmEventLogList;
+            this.AlarmEventLogList = Encoding.Default.GetString(UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         public AlarmEventLogResVB20MsgV1(string[] alarmEventLogList)

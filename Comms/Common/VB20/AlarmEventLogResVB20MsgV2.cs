@@ -13,8 +13,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             int streamLength = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             this.StreamName = streamLength > 0 ? Encoding.ASCII.GetString(reader.ReadBytes((int)Math.Min(streamLength, reader.BaseStream.Length - reader.BaseStream.Position))) : String.Empty;
             byte[] remainingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
-            string[] alarmEventLogList = Encoding.Default.GetString(UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            this.AlarmEventLogList = alarmEventLogList;
+            this.AlarmEventLogList = Encoding.Default.GetString(UnGZip(remainingBytes)).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         public AlarmEventLogResVB20MsgV2(string streamName, string[] alarmEventLogList)

@@ -32,8 +32,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 						: string.Empty;
 
 			var log = Encoding.Default.GetString(reader.ReadBytes((int) (reader.BaseStream.Length - reader.BaseStream.Position)));
-			var splitLog = log.Split(new [] {'\r','\n'}, StringSplitOptions.RemoveEmptyEntries);
-			AlarmEventLogList = splitLog;
+			AlarmEventLogList = log.Split(new [] {'\r','\n'}, StringSplitOptions.RemoveEmptyEntries);
 		}
 
 		/// <summary>

@@ -8,8 +8,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             ListingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
             char[] seperator = new char[] { '\r', '\n' };
-            string[] fileList = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
-            FileListing = fileList;
+            FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
         }
 
         public AudioOutFileListingResVB20MsgV3(string[] fileListing)
@@ -60,8 +59,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             ListingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
             char[] seperator = new char[] { '\r', '\n' };
-            string[] fileList = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
-            FileListing = fileList;
+            FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
         }
 
         public AudioOutFileListingResVB20MsgV4(string streamName, AudioOutFileListingResVB20MsgV3 msg)

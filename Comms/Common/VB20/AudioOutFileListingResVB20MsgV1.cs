@@ -18,8 +18,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             if (this.ChecksumValid)
             {
                 this.ListingBytes = UnGZip(this.ZippedBytes);
-                string[] fileListing = Encoding.Default.GetString(this.ListingBytes).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                this.FileListing = fileListing;
+                this.FileListing = Encoding.Default.GetString(this.ListingBytes).Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
 
