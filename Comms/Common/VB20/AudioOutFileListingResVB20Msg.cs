@@ -7,8 +7,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
             ListingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
-            char[] seperator = new char[] { '\r', '\n' };
-            FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
+            char[] separator = new char[] { '\r', '\n' };
+            FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(separator, System.StringSplitOptions.RemoveEmptyEntries);
         }
 
         public AudioOutFileListingResVB20MsgV3(string[] fileListing)
@@ -58,8 +58,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             StreamName = streamNameLen > 0 ? System.Text.Encoding.ASCII.GetString(reader.ReadBytes((int)System.Math.Min(streamNameLen, reader.BaseStream.Length - reader.BaseStream.Position))) : string.Empty;
             ListingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
-            char[] seperator = new char[] { '\r', '\n' };
-            FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(seperator, System.StringSplitOptions.RemoveEmptyEntries);
+            char[] separator = new char[] { '\r', '\n' };
+            FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes).Split(separator, System.StringSplitOptions.RemoveEmptyEntries);
         }
 
         public AudioOutFileListingResVB20MsgV4(string streamName, AudioOutFileListingResVB20MsgV3 msg)

@@ -50,7 +50,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             byte channelCount = reader.ReadByte();
             for (int i = 0; i < channelCount; i++)
             {               
-                short lenght = IPAddress.NetworkToHostOrder(reader.ReadInt16());
+                short length = IPAddress.NetworkToHostOrder(reader.ReadInt16());
                 int index = 0;
                 byte id = reader.ReadByte();
                 index++;
@@ -61,9 +61,9 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
                 ChannelRecordingStatus status = (ChannelRecordingStatus)reader.ReadByte();
                 index++;
 
-                if (index < lenght)
+                if (index < length)
                 {
-                    reader.ReadBytes(lenght - index);
+                    reader.ReadBytes(length - index);
                 }
 
                 this.ChannelStatusList.Add(new ChannelStatus(id, name, status));
