@@ -79,7 +79,7 @@ namespace DesktopCapture
 		[Description("Indicates the format of the video input analog signal.")]
 		[DefaultValue(AnalogVideoStandard.None)]
 		public AnalogVideoStandard VideoDeviceAnalogVideoStandard { get; set; }
-		public bool ShouldSerializeVideoDeviceAnalogVideoStandard()	{ return VideoDeviceAnalogVideoStandard != 0; }
+		public bool ShouldSerializeVideoDeviceAnalogVideoStandard()	{ return VideoDeviceAnalogVideoStandard != AnalogVideoStandard.None; }
 
 		[Category("\u200B\u200B\u200B\u200B\u200B\u200BVideo")]
 		[DisplayName("Shared Filename")]
