@@ -281,9 +281,9 @@ namespace DesktopCapture
 	
 		#region OutputSettings - helper methods
 		public string ConvertOutputStreamId() {
-			int x = 1;
-			if (int.TryParse(OutputStreamId, out x)) {
-				return string.Format("{0}-{1}", System.Environment.MachineName, x);
+			int streamNumber = 1;
+			if (int.TryParse(OutputStreamId, out streamNumber)) {
+				return string.Format("{0}-{1}", System.Environment.MachineName, streamNumber);
 			}
 			return OutputStreamId;
 		}
