@@ -821,7 +821,7 @@ namespace Melledor.VideoServer
         /// </summary>
         public ISharedMemoryTextReader GetTextReader(int id)
         {
-            return GetTextWriter(id) as ISharedMemoryTextReader;
+            return GetTextWriter(id);
         }
 
         /// <summary>
