@@ -592,7 +592,7 @@ namespace Melledor.VideoServer
             {
             }
 
-            protected SharedMemoryTextAccessor(string name, bool clearImageOnDispose, bool throwOnError) : base(SHARED_MEMORY_SIZE, name, clearImageOnDispose, throwOnError)
+            protected SharedMemoryTextAccessor(string name, bool clearOnDispose, bool throwOnError) : base(SHARED_MEMORY_SIZE, name, clearOnDispose, throwOnError)
             {
             }
 
@@ -678,7 +678,7 @@ namespace Melledor.VideoServer
             {
             }
 
-            protected SharedMemoryTextReader(string name, bool clearImageOnDispose, bool throwOnError) : base(name, clearImageOnDispose, throwOnError)
+            protected SharedMemoryTextReader(string name, bool clearOnDispose, bool throwOnError) : base(name, clearOnDispose, throwOnError)
             {
             }
 
@@ -732,11 +732,11 @@ namespace Melledor.VideoServer
             public SharedMemoryTextWriter(string name) : this(name, true)
             {
             }
-            public SharedMemoryTextWriter(string name, bool clearImageOnDispose) : this(name, clearImageOnDispose, false)
+            public SharedMemoryTextWriter(string name, bool clearOnDispose) : this(name, clearOnDispose, false)
             {
             }
 
-            public SharedMemoryTextWriter(string name, bool clearImageOnDispose, bool throwOnError) : base(name, clearImageOnDispose, throwOnError)
+            public SharedMemoryTextWriter(string name, bool clearOnDispose, bool throwOnError) : base(name, clearOnDispose, throwOnError)
             {
             }
 
