@@ -22,7 +22,7 @@ namespace Melledor.VideoServer
             private static extern int ReleaseMutex(IntPtr handle);
 
             [DllImport("kernel32", SetLastError = true)]
-            private static extern bool UnmapViewOfFile(IntPtr handle);
+            private static extern bool UnmapViewOfFile(IntPtr lpBaseAddress);
 
             [DllImport("kernel32", SetLastError = true)]
             protected static extern void CopyMemory(IntPtr destination, IntPtr source, int length);
@@ -34,7 +34,7 @@ namespace Melledor.VideoServer
             private static extern IntPtr CloseHandle(IntPtr handle);
 
             [DllImport("kernel32", SetLastError = true)]
-            private static extern IntPtr CreateFileMapping(int hFile, IntPtr handle, int flProtect,
+            private static extern IntPtr CreateFileMapping(int hFile, IntPtr lpAttributes, int flProtect,
                 int dwMaxSizeHigh, int maxSizeLow, string lpName);
 
             [DllImport("kernel32", SetLastError = true)]
