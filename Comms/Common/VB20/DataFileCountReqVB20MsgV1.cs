@@ -19,7 +19,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public DataFileCountReqVB20MsgV1(DataFileType dataFileType, ushort messageId)
-            : base(VB20Type.DataFileCount, (byte)1, messageId)
+            : base(VB20Type.DataFileCount, 1, messageId)
         {
             DataFileType = dataFileType;
         }

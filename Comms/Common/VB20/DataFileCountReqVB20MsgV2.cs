@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DataFileCountReqVB20MsgV2(string streamName, DataFileType dataFileType, ushort messageId)
-            : base(VB20Type.DataFileCount, (byte)2, messageId)
+            : base(VB20Type.DataFileCount, 2, messageId)
         {
             StreamName = streamName;
             DataFileType = dataFileType;

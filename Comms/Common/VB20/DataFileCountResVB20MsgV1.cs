@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public DataFileCountResVB20MsgV1(DataFileType dataFileType, int count, ushort messageId)
-            : base(VB20Type.DataFileCount, (byte)1, messageId)
+            : base(VB20Type.DataFileCount, 1, messageId)
         {
             DataFileType = dataFileType;
             Count = count;

@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public DataFileReqVB20MsgV1(DataFileType dataFileType, string dataFilename, ushort messageId)
-            : base(VB20Type.DataFile, (byte)1, messageId)
+            : base(VB20Type.DataFile, 1, messageId)
         {
             DataFileType = dataFileType;
             DataFileName = dataFilename;

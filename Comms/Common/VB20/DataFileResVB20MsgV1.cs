@@ -28,7 +28,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public DataFileResVB20MsgV1(bool filenameValid, byte[] dataFile, ushort messageId)
-            : base(VB20Type.DataFile, (byte)1, messageId)
+            : base(VB20Type.DataFile, 1, messageId)
         {
             FilenameValid = filenameValid;
             DataFile = dataFile == null ? new byte[0] : dataFile;

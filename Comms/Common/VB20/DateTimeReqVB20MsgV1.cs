@@ -17,7 +17,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public DateTimeReqVB20MsgV1(ushort messageId)
-            : base(VB20Type.GetDateTime, (byte)1, messageId)
+            : base(VB20Type.GetDateTime, 1, messageId)
         {
         }
         #endregion Public Constructor

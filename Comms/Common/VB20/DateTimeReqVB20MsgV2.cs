@@ -25,7 +25,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public DateTimeReqVB20MsgV2(string streamName, ushort messageId)
-            : base(VB20Type.GetDateTime, (byte)2, messageId)
+            : base(VB20Type.GetDateTime, 2, messageId)
         {
             StreamName = streamName;
         }

@@ -20,7 +20,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public DateTimeResVB20MsgV1(bool ntpServerUsed, string dateString, ushort messageId)
-            : base(VB20Type.GetDateTime, (byte)1, messageId)
+            : base(VB20Type.GetDateTime, 1, messageId)
         {
             NTPServerUsed = ntpServerUsed;
             DateString = dateString;

@@ -17,7 +17,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public EjectCardVB20MsgV1(ushort id)
-            : base(VB20Type.EjectCard, (byte)1, id)
+            : base(VB20Type.EjectCard, 1, id)
         {
         }
         #endregion Public Constructor

@@ -20,7 +20,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public EjectCardVB20MsgV2(string streamName, ushort messageId)
-            : base(VB20Type.EjectCard, (byte)2, messageId)
+            : base(VB20Type.EjectCard, 2, messageId)
         {
             StreamName = streamName;
         }

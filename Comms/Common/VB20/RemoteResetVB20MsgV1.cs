@@ -17,7 +17,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public RemoteResetVB20MsgV1(ushort id)
-            : base(VB20Type.RemoteReset, (byte)1, id)
+            : base(VB20Type.RemoteReset, 1, id)
         {
         }
         #endregion Public Constructor

@@ -25,7 +25,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public RemoteResetVB20MsgV2(string streamName, ushort messageId)
-            : base(VB20Type.RemoteReset, (byte)2, messageId)
+            : base(VB20Type.RemoteReset, 2, messageId)
         {
             StreamName = streamName;
         }
