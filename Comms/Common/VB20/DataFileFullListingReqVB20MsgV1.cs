@@ -148,7 +148,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
                 writer.Write(Encoding.ASCII.GetBytes(EndDateTime.ToString("ddMMyyyyHHmmss")));
             }
 
-            if ((byte?)Camera != null)
+            if (Camera != null)
             {
                 writer.Write((byte)Camera);
             }
@@ -284,7 +284,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
                 writer.Write(Encoding.ASCII.GetBytes(EndDateTime.ToString("ddMMyyyyHHmmss")));
             }
 
-            if ((byte?)Camera != null)
+            if (Camera != null)
             {
                 writer.Write((byte)Camera);
             }

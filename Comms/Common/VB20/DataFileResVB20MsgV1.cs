@@ -11,7 +11,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         internal DataFileResVB20MsgV1(BinaryReader reader)
             : base(reader)
         {
-            FilenameValid = reader.ReadByte() == (byte)1;
+            FilenameValid = reader.ReadByte() == 1;
             ChecksumBytes = reader.ReadBytes(32);
             Checksum = Encoding.ASCII.GetString(ChecksumBytes).ToLower();
             ZippedBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));

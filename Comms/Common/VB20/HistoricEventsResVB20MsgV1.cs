@@ -261,7 +261,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
             byte[] gz_data = GZip(Encoding.ASCII.GetBytes(buildStr.ToString()));
             
-            writer.Write(IPAddress.HostToNetworkOrder((int)gz_data.Length));
+            writer.Write(IPAddress.HostToNetworkOrder(gz_data.Length));
             
             writer.Write(gz_data);
         }
