@@ -10,10 +10,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 			DataFileType = (DataFileType)reader.ReadByte();
 			ListingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
-			var tempFileListings = System.Text.Encoding.ASCII.GetString(ListingBytes)
+			FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes)
 				.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
-
-			FileListing = tempFileListings;
 		}
 
 		/// <summary>
@@ -91,10 +89,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 			DataFileType = (DataFileType)reader.ReadByte();
 			ListingBytes = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
 
-			var tempFileListings = System.Text.Encoding.ASCII.GetString(ListingBytes)
+			FileListing = System.Text.Encoding.ASCII.GetString(ListingBytes)
 				.Split(new char[]{'\r', '\n'}, System.StringSplitOptions.RemoveEmptyEntries);
-			
-			FileListing = tempFileListings;
 		}
 
 		/// <summary>

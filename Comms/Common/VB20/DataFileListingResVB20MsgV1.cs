@@ -33,9 +33,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             if (ChecksumValid)
             {
                 ListingBytes = UnGZip(ZippedBytes);
-                string[] fileList = Encoding.Default.GetString(ListingBytes).Split(new char[] { '\r', '\n' },
+                FileListing = Encoding.Default.GetString(ListingBytes).Split(new char[] { '\r', '\n' },
                     StringSplitOptions.RemoveEmptyEntries);
-                FileListing = fileList;
             }
         }
 
@@ -188,9 +187,8 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             if (ChecksumValid)
             {
                 ListingBytes = UnGZip(ZippedBytes);
-                string[] fileList = Encoding.Default.GetString(ListingBytes).Split(new char[] { '\r', '\n' },
+                FileListing = Encoding.Default.GetString(ListingBytes).Split(new char[] { '\r', '\n' },
                     StringSplitOptions.RemoveEmptyEntries);
-                FileListing = fileList;
             }
         }
 

@@ -201,8 +201,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             size = IPAddress.NetworkToHostOrder(reader.ReadInt32());
             if (size > 0)
             {
-                var stuff = reader.ReadBytes(size);
-                byte[] data = UnGZip(stuff);
+                byte[] data = UnGZip(reader.ReadBytes(size));
 
                 string ascii = System.Text.Encoding.Default.GetString(data);
                 string[] lines = ascii.Split('\n');
