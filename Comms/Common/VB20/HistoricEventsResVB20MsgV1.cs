@@ -91,42 +91,42 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
                 text = text.Replace("\n", "");
                 text = text.Replace("\r", "");
 
-                string[] entires = text.Split(new char[] { '|' });
+                string[] entries = text.Split(new char[] { '|' });
 
-                if (entires.Length > 0)
+                if (entries.Length > 0)
                 {
                     var provider = System.Globalization.CultureInfo.InvariantCulture;
-                    EventTime = DateTime.ParseExact(entires[0], DATE_TIME_FORMAT, provider);
+                    EventTime = DateTime.ParseExact(entries[0], DATE_TIME_FORMAT, provider);
                 }
 
 
-                if (entires.Length > 1)
+                if (entries.Length > 1)
                 {
                     int eventType = 0;
-                    if (int.TryParse(entires[1], out eventType))
+                    if (int.TryParse(entries[1], out eventType))
                     {
                         EventType = (TriggeredEventTypes)eventType;
                     }
                 }
 
-                if (entires.Length > 2)
+                if (entries.Length > 2)
                 {
-                    Source = entires[2];
+                    Source = entries[2];
                 }
 
-                if (entires.Length > 3)
+                if (entries.Length > 3)
                 {
-                    Info = entires[3];
+                    Info = entries[3];
                 }
 
-                if (entires.Length > 4)
+                if (entries.Length > 4)
                 {
-                    InfoData = entires[4];
+                    InfoData = entries[4];
                 }
 
-                if (entires.Length > 5)
+                if (entries.Length > 5)
                 {
-                    string[] extraEntries   = entires[5].Split(new char[] { ',' });
+                    string[] extraEntries   = entries[5].Split(new char[] { ',' });
                     if (extraEntries.Length > 0)
                     {
                         _localOffsetToUTC = ParseTimeOffset(extraEntries[0]);
