@@ -67,15 +67,15 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             writer.Write((byte)EventsOlder.Minute);
             writer.Write((byte)EventsOlder.Second);
 
-            string precode_str = GenerateEventFilterString(EventTypesFilter);
-            if (string.IsNullOrEmpty(precode_str))
+            string filterString = GenerateEventFilterString(EventTypesFilter);
+            if (string.IsNullOrEmpty(filterString))
             {
                 writer.Write(IPAddress.HostToNetworkOrder(0));
             }
             else
             {
-                writer.Write(IPAddress.HostToNetworkOrder(precode_str.Length));
-                writer.Write(Encoding.ASCII.GetBytes(precode_str));
+                writer.Write(IPAddress.HostToNetworkOrder(filterString.Length));
+                writer.Write(Encoding.ASCII.GetBytes(filterString));
             }
 
             if (string.IsNullOrEmpty(StreamName))
