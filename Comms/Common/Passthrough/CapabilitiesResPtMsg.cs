@@ -18,25 +18,25 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 
             ProfileCount = reader.ReadByte();
             SelectedProfileIndex = reader.ReadByte();
-            List<string> strl = new List<string>();
+            List<string> profileNames = new List<string>();
             for (var index = 0; index < ProfileCount; ++index)
             {
                 var count = reader.ReadByte();
-                strl.Add(Encoding.ASCII.GetString(reader.ReadBytes((int)(count))));
+                profileNames.Add(Encoding.ASCII.GetString(reader.ReadBytes((int)(count))));
             }
-            ProfileNames = strl.ToArray();
+            ProfileNames = profileNames.ToArray();
 
             InputCount = reader.ReadByte();
             SelectedInputId = reader.ReadByte();
-            List<Input> il = new List<Input>();
+            List<Input> inputs = new List<Input>();
             for (var index = 0; index < InputCount; ++index)
             {
                 var id = reader.ReadByte();
                 var count = reader.ReadByte();
                 var name = Encoding.ASCII.GetString(reader.ReadBytes((int)(count)));
-                il.Add(new Input(id, name));
+                inputs.Add(new Input(id, name));
             }
-            Inputs = il.ToArray();
+            Inputs = inputs.ToArray();
 
             if (reader.BaseStream.Position < reader.BaseStream.Length)
             {
@@ -48,16 +48,16 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 
             if (reader.BaseStream.Position < reader.BaseStream.Length)
             {
-                List<Auxiliary> al = new List<Auxiliary>();
+                List<Auxiliary> auxiliaries = new List<Auxiliary>();
                 AuxiliaryCount = reader.ReadByte();
                 for (var index = 0; index < AuxiliaryCount; ++index)
                 {
                     var number = reader.ReadByte();
                     var count = reader.ReadByte();
                     var text = Encoding.ASCII.GetString(reader.ReadBytes((int)(count)));
-                    al.Add(new Auxiliary(number, text));
+                    auxiliaries.Add(new Auxiliary(number, text));
                 }
-                Auxiliaries = al.ToArray();
+                Auxiliaries = auxiliaries.ToArray();
             }
             else
             {
