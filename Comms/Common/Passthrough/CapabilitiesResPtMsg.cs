@@ -22,7 +22,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
             for (var index = 0; index < ProfileCount; ++index)
             {
                 var count = reader.ReadByte();
-                profileNames.Add(Encoding.ASCII.GetString(reader.ReadBytes((int)(count))));
+                profileNames.Add(Encoding.ASCII.GetString(reader.ReadBytes(count)));
             }
             ProfileNames = profileNames.ToArray();
 
@@ -33,7 +33,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
             {
                 var id = reader.ReadByte();
                 var count = reader.ReadByte();
-                var name = Encoding.ASCII.GetString(reader.ReadBytes((int)(count)));
+                var name = Encoding.ASCII.GetString(reader.ReadBytes(count));
                 inputs.Add(new Input(id, name));
             }
             Inputs = inputs.ToArray();
@@ -41,7 +41,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
             if (reader.BaseStream.Position < reader.BaseStream.Length)
             {
                 var count = reader.ReadByte();
-                this.PtzTranslation = GetPtzTranslation(Encoding.ASCII.GetString(reader.ReadBytes((int)(count))));
+                this.PtzTranslation = GetPtzTranslation(Encoding.ASCII.GetString(reader.ReadBytes(count)));
                 PtzTranslationAddress = reader.ReadByte();
                 PtzTranslationMode = reader.ReadByte();
             }
@@ -54,7 +54,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
                 {
                     var number = reader.ReadByte();
                     var count = reader.ReadByte();
-                    var text = Encoding.ASCII.GetString(reader.ReadBytes((int)(count)));
+                    var text = Encoding.ASCII.GetString(reader.ReadBytes(count));
                     auxiliaries.Add(new Auxiliary(number, text));
                 }
                 Auxiliaries = auxiliaries.ToArray();
@@ -66,7 +66,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public CapabilitiesResPtMsgV1(bool snapshot, bool signalStrength, int ptz)
-          : this(snapshot, signalStrength, ptz, null, (byte)0)
+          : this(snapshot, signalStrength, ptz, null, 0)
         {
         }
 
@@ -76,7 +76,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
           int ptz,
           string[] profileNames,
           byte selectedProfileIndex)
-          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, null, (byte)0)
+          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, null, 0)
         {
         }
 
@@ -101,7 +101,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
           CapabilitiesResPtMsgV1.Input[] inputs,
           byte selectedInputId,
           CapabilitiesResPtMsgV1.Auxiliary[] auxiliaries)
-          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, inputs, selectedInputId, PtzTranslation.None, (byte)1, (byte)2, auxiliaries)
+          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, inputs, selectedInputId, PtzTranslation.None, 1, 2, auxiliaries)
         {
         }
 
@@ -114,7 +114,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
           CapabilitiesResPtMsgV1.Input[] inputs,
           byte selectedInputId,
           PtzTranslation ptzTranslation)
-          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, inputs, selectedInputId, ptzTranslation, (byte)1)
+          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, inputs, selectedInputId, ptzTranslation, 1)
         {
         }
 
@@ -128,7 +128,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
           byte selectedInputId,
           PtzTranslation ptzTranslation,
           byte ptzTranslationAddress)
-          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, inputs, selectedInputId, ptzTranslation, ptzTranslationAddress, (byte)2)
+          : this(snapshot, signalStrength, ptz, profileNames, selectedProfileIndex, inputs, selectedInputId, ptzTranslation, ptzTranslationAddress, 2)
         {
         }
 
