@@ -218,7 +218,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
                 if (ProfileNames[index].Length > byte.MaxValue)
                 {
                     writer.Write(byte.MaxValue);
-                    writer.Write(Encoding.ASCII.GetBytes(ProfileNames[index].Substring(0, 255)));
+                    writer.Write(Encoding.ASCII.GetBytes(ProfileNames[index].Substring(0, byte.MaxValue)));
                 }
                 else
                 {
@@ -234,7 +234,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
                 if (Inputs[index].Name.Length > byte.MaxValue)
                 {
                     writer.Write(byte.MaxValue);
-                    writer.Write(Encoding.ASCII.GetBytes(Inputs[index].Name.Substring(0, 255)));
+                    writer.Write(Encoding.ASCII.GetBytes(Inputs[index].Name.Substring(0, byte.MaxValue)));
                 }
                 else
                 {
@@ -263,7 +263,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
                     if (Auxiliaries[i].Text.Length > byte.MaxValue)
                     {
                         writer.Write(byte.MaxValue);
-                        writer.Write(Encoding.ASCII.GetBytes(Auxiliaries[i].Text.Substring(0, 255)));
+                        writer.Write(Encoding.ASCII.GetBytes(Auxiliaries[i].Text.Substring(0, byte.MaxValue)));
                     }
                     else
                     {
