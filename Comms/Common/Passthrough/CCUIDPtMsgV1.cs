@@ -35,7 +35,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 		/// Initializes a new instance of the CCUIDPtMsgV1 class
 		/// </summary>
 		/// <param name="streamName">The encoder the message is being sent from</param>
-		public CCUIDPtMsgV1(byte ccuId, string streamName) : base(PassthroughType.CCUID, 1)
+		public CCUIDPtMsgV1(byte ccuId, string streamName) : base(PassthroughType.CCUID, PTMsgVersion.One)
 		{
 			CCUId = ccuId;
 			StreamName = streamName;

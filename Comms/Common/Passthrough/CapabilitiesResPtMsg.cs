@@ -159,7 +159,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
           byte ptzTranslationAddress,
           byte ptzTranslationMode,
           CapabilitiesResPtMsgV1.Auxiliary[] auxiliaries)
-          : base(PassthroughType.Capabilities, (byte)1)
+          : base(PassthroughType.Capabilities, PTMsgVersion.One)
         {
             Snapshot = snapshot;
             SignalStrength = signalStrength;

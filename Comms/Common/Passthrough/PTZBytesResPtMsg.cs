@@ -13,7 +13,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public PTZBytesResPtMsgV1(byte[] ptzBytes)
-          : base(PassthroughType.PTZBytes, (byte)1)
+          : base(PassthroughType.PTZBytes, PTMsgVersion.One)
         {
             PTZBytes = ptzBytes;
 

@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
           byte autoChangeIndex,
           int autoChangeSeconds,
           bool autoChangeProgressive)
-          : base(PassthroughType.ProfileOptions, (byte)1)
+          : base(PassthroughType.ProfileOptions, PTMsgVersion.One)
         {
             this.AutoDecrease = autoDecrease;
             this.AutoChange = autoChange;

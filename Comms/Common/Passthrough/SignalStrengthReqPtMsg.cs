@@ -10,7 +10,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SignalStrengthReqPtMsgV1()
-          : base(PassthroughType.SignalStrength, (byte)1)
+          : base(PassthroughType.SignalStrength, PTMsgVersion.One)
         {
         }
 

@@ -27,7 +27,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 		/// <param name="val2">Unknown</param>
 		/// <param name="val3">Unknown</param>
 		/// <param name="signalStrength">The Signal Strength</param>
-		public SignalStrengthResPtMsgV1(byte val1, byte val2, byte val3, byte signalStrength) : base(PassthroughType.SignalStrength, 1)
+		public SignalStrengthResPtMsgV1(byte val1, byte val2, byte val3, byte signalStrength) : base(PassthroughType.SignalStrength, PTMsgVersion.One)
 		{
 			Val1 = val1;
 			Val2 = val2;

@@ -12,7 +12,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SnapshotReqPtMsgV1()
-          : base(PassthroughType.Snapshot, (byte)1)
+          : base(PassthroughType.Snapshot, PTMsgVersion.One)
         {
         }
 
@@ -37,7 +37,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SnapshotReqPtMsgV2(string streamName)
-          : base(PassthroughType.Snapshot, (byte)2)
+          : base(PassthroughType.Snapshot, PTMsgVersion.Two)
         {
             StreamName = streamName;
         }

@@ -22,7 +22,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 		/// Initializes a new instance of the SnapshotResPtMsgV1 class
 		/// </summary>
 		/// <param name="imageBytes">The image</param>
-		public SnapshotResPtMsgV1(byte[] imageBytes) : base(PassthroughType.Snapshot, 1)
+		public SnapshotResPtMsgV1(byte[] imageBytes) : base(PassthroughType.Snapshot, PTMsgVersion.One)
 		{
 			ImageBytes = imageBytes;
 		}

@@ -29,7 +29,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 		/// <param name="streamName">The encoder this snapshot represents</param>
 		/// <param name="imageBytes">Image bytes</param>
 		public SnapshotResPtMsgV2(string streamName, byte[] imageBytes)
-		: base(PassthroughType.Snapshot, 2)
+		: base(PassthroughType.Snapshot, PTMsgVersion.Two)
 		{
 			StreamName = streamName;
 			ImageBytes = imageBytes;

@@ -13,7 +13,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SocketBytesPtMsgV1(byte[] bytes)
-          : base(PassthroughType.SocketBytes, (byte)1)
+          : base(PassthroughType.SocketBytes, PTMsgVersion.One)
         {
             SocketBytes = bytes;
         }
@@ -45,7 +45,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SocketBytesPtMsgV2(byte[] bytes)
-          : base(PassthroughType.SocketBytes, (byte)2)
+          : base(PassthroughType.SocketBytes, PTMsgVersion.Two)
         {
             SocketBytes = bytes;
         }

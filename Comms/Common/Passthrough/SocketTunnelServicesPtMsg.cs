@@ -93,7 +93,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SocketTunnelServicesPtMsgV1(List<SocketTunnelService> services, string streamName)
-          : base(PassthroughType.SocketTunnelServices, (byte)1)
+          : base(PassthroughType.SocketTunnelServices, PTMsgVersion.One)
         {
             _streamName = streamName;
             _services.Clear();
@@ -220,7 +220,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public SocketTunnelServicesPtMsgV2(List<SocketTunnelService2> services, string streamName)
-          : base(PassthroughType.SocketTunnelServices, (byte)2)
+          : base(PassthroughType.SocketTunnelServices, PTMsgVersion.Two)
         {
             _streamName = streamName;
             _services.Clear();

@@ -14,7 +14,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public StreamTextPtMsgV1(string text)
-          : base(PassthroughType.StreamText, (byte)1)
+          : base(PassthroughType.StreamText, PTMsgVersion.One)
         {
             Text = text;
         }

@@ -12,7 +12,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         }
 
         public XmlPtMsgV1(string xmlString)
-          : base(PassthroughType.XmlMessage, (byte)1)
+          : base(PassthroughType.XmlMessage, PTMsgVersion.One)
         {
 
             XmlString = xmlString;
