@@ -31,7 +31,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 
         public override string ToString()
         {
-            return SocketBytes != null && SocketBytes.Length >= 10 ? string.Format("SocketBytesPtMsgV1: servicenumber={0} cmd={1} target={2} myid={3} Bytes={4}", (object)SocketBytes[0], (object)SocketBytes[1], (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(SocketBytes, 2)), (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(SocketBytes, 6)), SocketBytes == null ? (object)0 : (object)SocketBytes.Length) : string.Format("SocketBytesPtMsgV1: Bytes={0}", SocketBytes == null ? (object)0 : (object)SocketBytes.Length);
+            return SocketBytes != null && SocketBytes.Length >= 10 ? string.Format("SocketBytesPtMsgV1: servicenumber={0} cmd={1} target={2} myid={3} Bytes={4}", SocketBytes[0], SocketBytes[1], IPAddress.NetworkToHostOrder(BitConverter.ToInt32(SocketBytes, 2)), IPAddress.NetworkToHostOrder(BitConverter.ToInt32(SocketBytes, 6)), SocketBytes == null ? 0 : SocketBytes.Length) : string.Format("SocketBytesPtMsgV1: Bytes={0}", SocketBytes == null ? 0 : SocketBytes.Length);
         }
     }
 
@@ -63,7 +63,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 
         public override string ToString()
         {
-            return this.SocketBytes != null && this.SocketBytes.Length >= 13 ? string.Format("SocketBytesPtMsgV2: servicenumber={0} cmd={1} target={2} myid={3} Bytes={4}", (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 0)), (object)this.SocketBytes[4], (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 5)), (object)IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 9)), this.SocketBytes == null ? (object)0 : (object)this.SocketBytes.Length) : string.Format("SocketBytesPtMsgV2: Bytes={0}", this.SocketBytes == null ? (object)0 : (object)this.SocketBytes.Length);
+            return this.SocketBytes != null && this.SocketBytes.Length >= 13 ? string.Format("SocketBytesPtMsgV2: servicenumber={0} cmd={1} target={2} myid={3} Bytes={4}", IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 0)), this.SocketBytes[4], IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 5)), IPAddress.NetworkToHostOrder(BitConverter.ToInt32(this.SocketBytes, 9)), this.SocketBytes == null ? 0 : this.SocketBytes.Length) : string.Format("SocketBytesPtMsgV2: Bytes={0}", this.SocketBytes == null ? 0 : this.SocketBytes.Length);
         }
     }
 }
