@@ -8,11 +8,11 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         internal ProfileOptionsPtMsgV1(BinaryReader reader)
           : base(reader)
         {
-            this.AutoDecrease = reader.ReadByte() > (byte)0;
-            this.AutoChange = reader.ReadByte() > (byte)0;
+            this.AutoDecrease = reader.ReadByte() > 0;
+            this.AutoChange = reader.ReadByte() > 0;
             this.AutoChangeIndex = reader.ReadByte();
             this.AutoChangeSeconds = IPAddress.NetworkToHostOrder(reader.ReadInt32());
-            this.AutoChangeProgressive = reader.ReadByte() > (byte)0;
+            this.AutoChangeProgressive = reader.ReadByte() > 0;
         }
 
         public ProfileOptionsPtMsgV1(
