@@ -32,8 +32,8 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         internal SnapshotReqPtMsgV2(BinaryReader reader)
           : base(reader)
         {
-            var num = IPAddress.NetworkToHostOrder(reader.ReadInt32());
-            StreamName = num > 0 ? Encoding.ASCII.GetString(reader.ReadBytes(num)) : string.Empty;
+            var length = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+            StreamName = length > 0 ? Encoding.ASCII.GetString(reader.ReadBytes(length)) : string.Empty;
         }
 
         public SnapshotReqPtMsgV2(string streamName)
