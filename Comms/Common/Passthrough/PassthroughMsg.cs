@@ -240,7 +240,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
 								case PassthroughType.CCUID:
 									if (bytes[2] == 1)
 									{
-										returnMsg = isClient ? (PassthroughMsg) new CCUIDPtMsgV1(reader) : default(PassthroughMsg);
+										returnMsg = isClient ? new CCUIDPtMsgV1(reader) : null;
 									}
 									break;
 								case PassthroughType.PtzLock:
