@@ -60,7 +60,7 @@ namespace Melledor.StreamingServer.Comms.Common
         {
             startIdx = writer.BaseStream.Position;
 
-            writer.Write((Int32)0);
+            writer.Write(0);
             writer.Flush();
 
             endIdx = writer.BaseStream.Position;
