@@ -47,13 +47,13 @@ namespace Melledor.StreamingServer.Comms.Common
         public void GetAsBytes(BinaryWriter writer)
         {
             long placeholderIdx;
-            long placeholderCheckIdx;
-            WriteLengthPlaceholder(writer, out placeholderIdx, out placeholderCheckIdx);
+            long placeholderEndIdx;
+            WriteLengthPlaceholder(writer, out placeholderIdx, out placeholderEndIdx);
 
             WriteBytes(writer);
             writer.Flush();
 
-            UpdateLengthPlaceholder(writer, placeholderIdx, (int)(writer.BaseStream.Position - placeholderCheckIdx));
+            UpdateLengthPlaceholder(writer, placeholderIdx, (int)(writer.BaseStream.Position - placeholderEndIdx));
         }
 
         private void WriteLengthPlaceholder(BinaryWriter writer, out long startIdx, out long endIdx)
