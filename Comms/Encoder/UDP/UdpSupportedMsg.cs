@@ -18,7 +18,7 @@ namespace Melledor.StreamingServer.Comms.Encoder.UDP
             Port = (ushort)IPAddress.NetworkToHostOrder((short)rdr.ReadUInt16());
             SessionId = (ushort)IPAddress.NetworkToHostOrder((short)rdr.ReadUInt16());
             byte encryptionkeylen = rdr.ReadByte();
-            Encryptionkey = encryptionkeylen > 0 ? rdr.ReadBytes((int)encryptionkeylen) : null;
+            Encryptionkey = encryptionkeylen > 0 ? rdr.ReadBytes(encryptionkeylen) : null;
         }
 
         public ushort Port { get; private set; }
