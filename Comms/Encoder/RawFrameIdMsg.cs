@@ -13,7 +13,7 @@ namespace Melledor.StreamingServer.Comms.Encoder
         {
             StreamId = reader.ReadByte();
             TimeStamp = (uint)IPAddress.NetworkToHostOrder(reader.ReadInt32());
-            FrameId = IPAddress.NetworkToHostOrder(reader.ReadInt32()); ;
+            FrameId = IPAddress.NetworkToHostOrder(reader.ReadInt32());
         }
 
         public RawFrameIdMsg(byte streamId, uint timestamp, int frameId) : base((byte)EncoderMsgType.RAW_FRAMEID_MSG)
