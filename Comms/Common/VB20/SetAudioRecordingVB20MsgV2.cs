@@ -12,7 +12,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             int nameLen = IPAddress.NetworkToHostOrder(reader.ReadInt32());
 
             StreamName = nameLen > 0 ? Encoding.ASCII.GetString(reader.ReadBytes(nameLen)) : string.Empty;
-            On = reader.ReadByte() == (byte)1;
+            On = reader.ReadByte() == 1;
         }
 
         public SetAudioRecordingVB20MsgV2(string streamName, bool on)
@@ -21,7 +21,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         }
 
         public SetAudioRecordingVB20MsgV2(string streamName, bool on, ushort id)
-            : base(VB20Type.SetAudioRecording, (byte)2, id)
+            : base(VB20Type.SetAudioRecording, 2, id)
         {
             StreamName = streamName;
             On = on;

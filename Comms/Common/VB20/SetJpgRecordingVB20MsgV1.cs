@@ -9,7 +9,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         internal SetJpgRecordingVB20MsgV1(BinaryReader reader)
             : base(reader)
         {
-            On = reader.ReadByte() == (byte)1;
+            On = reader.ReadByte() == 1;
         }
 
         #endregion Private Constructor
@@ -19,7 +19,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetJpgRecordingVB20MsgV1(bool on, ushort id)
-            : base(VB20Type.SetJpgRecording, (byte)1, id)
+            : base(VB20Type.SetJpgRecording, 1, id)
         {
             On = on;
         }

@@ -8,7 +8,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         internal SetVideoRecordingVB20MsgV1(BinaryReader reader)
             : base(reader)
         {
-            On = reader.ReadByte() == (byte)1;
+            On = reader.ReadByte() == 1;
         }
         #endregion Private Constructor
 
@@ -18,7 +18,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetVideoRecordingVB20MsgV1(bool on, ushort id)
-            : base(VB20Type.SetVideoRecording, (byte)1, id)
+            : base(VB20Type.SetVideoRecording, 1, id)
         {
             On = on;
         }
