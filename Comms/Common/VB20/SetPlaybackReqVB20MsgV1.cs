@@ -50,11 +50,11 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, DateTime datetime)
-            : this(playbackMode, datetime, (byte)0)
+            : this(playbackMode, datetime, 0)
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, DateTime datetime, byte channelId)
-            : this(playbackMode, datetime, channelId, (byte)1, (byte)1)
+            : this(playbackMode, datetime, channelId, 1, 1)
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, DateTime datetime, byte channelId, byte speedNumerator, byte speedDenominator)
@@ -68,11 +68,11 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second)
-            : this(playbackMode, year, month, day, hour, minute, second, (byte)0)
+            : this(playbackMode, year, month, day, hour, minute, second, 0)
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId)
-            : this(playbackMode, year, month, day, hour, minute, second, channelId, (byte)1, (byte)1)
+            : this(playbackMode, year, month, day, hour, minute, second, channelId, 1, 1)
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, byte speedNumerator, byte speedDenominator)
@@ -80,7 +80,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
         }
         public SetPlaybackReqVB20MsgV1(PlaybackMode playbackMode, short year, byte month, byte day, byte hour, byte minute, byte second, byte channelId, byte speedNumerator, byte speedDenominator, ushort messageId)
-            : base(VB20Type.SetPlayback, (byte)1, messageId)
+            : base(VB20Type.SetPlayback, 1, messageId)
         {
             PlaybackMode = playbackMode;
             Year = year;
