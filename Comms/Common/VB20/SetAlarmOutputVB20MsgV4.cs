@@ -15,10 +15,10 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
             OutputId = reader.ReadByte();
             On = (reader.ReadByte() == 1);
-            uint Time1 = (uint)reader.ReadByte() << 16;
-            uint Time2 = (uint)reader.ReadByte() << 8;
-            uint Time3 = (uint)reader.ReadByte();
-            Seconds = Math.Min(86400, Time1 + Time2 + Time3); //24 hrs max of alarm duration
+            uint secondsHigh = (uint)reader.ReadByte() << 16;
+            uint secondsMid = (uint)reader.ReadByte() << 8;
+            uint secondsLow = reader.ReadByte();
+            Seconds = Math.Min(86400, secondsHigh + secondsMid + secondsLow); //24 hrs max of alarm duration
         }
 
         public SetAlarmOutputVB20MsgV4(string streamName, byte outputId, SetAlarmOutputVB20MsgV1 msg)
