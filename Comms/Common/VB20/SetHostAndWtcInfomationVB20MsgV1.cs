@@ -31,9 +31,9 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         protected override void WriteBytes(BinaryWriter writer)
         {
             BaseGetAsBytes(writer);
-            byte[] stream = Encoding.ASCII.GetBytes(WebRTCPrefix);
-            writer.Write((byte)stream.Length);
-            writer.Write(stream);
+            byte[] prefixBytes = Encoding.ASCII.GetBytes(WebRTCPrefix);
+            writer.Write((byte)prefixBytes.Length);
+            writer.Write(prefixBytes);
         }
 
         public override string ToString()
