@@ -160,9 +160,9 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
 
             if (entries.Length == 1)
             {
-                int min = 0;
-                int.TryParse(entries[0], out min);
-                return new TimeSpan(min, 0, 0);
+                int offsetHours = 0;
+                int.TryParse(entries[0], out offsetHours);
+                return new TimeSpan(offsetHours, 0, 0);
             }
 
             int hours = 0;
