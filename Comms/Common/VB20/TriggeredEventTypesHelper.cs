@@ -20,7 +20,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
             {
                 return false;
             }
-            return (int)triggeredType <= 17;
+            return triggeredType <= TriggeredEventTypes.Recording;
         }
     }
 }
