@@ -213,7 +213,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
             writer.Write(IPAddress.HostToNetworkOrder(PTZ));
             writer.Write(ProfileCount);
             writer.Write(SelectedProfileIndex);
-            for (var index = 0; index < ProfileNames.Length; ++index)
+            for (var index = 0; index < ProfileCount; ++index)
             {
                 if (ProfileNames[index].Length > byte.MaxValue)
                 {
@@ -228,7 +228,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
             }
             writer.Write(InputCount);
             writer.Write(SelectedInputId);
-            for (var index = 0; index < Inputs.Length; ++index)
+            for (var index = 0; index < InputCount; ++index)
             {
                 writer.Write(Inputs[index].Id);
                 if (Inputs[index].Name.Length > byte.MaxValue)
@@ -257,7 +257,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
             writer.Write(AuxiliaryCount);
             if (AuxiliaryCount > 0)
             {
-                for (int i = 0; i < Auxiliaries.Length; i++)
+                for (int i = 0; i < AuxiliaryCount; i++)
                 {
                     writer.Write(this.Auxiliaries[i].Number);
                     if (Auxiliaries[i].Text.Length > byte.MaxValue)
@@ -277,7 +277,7 @@ namespace Melledor.StreamingServer.Comms.Common.Passthrough
         private PtzTranslation GetPtzTranslation(string str)
         {
             PtzTranslation result = PtzTranslation.None;
-            switch (str.ToUpper())
+            switch (str.ToUpperInvariant())
             {
                 case "APEC":
                     result = PtzTranslation.Apec;
