@@ -50,8 +50,8 @@ namespace Melledor.StreamingServer.Comms.Encoder {
     }
 
     public override string ToString() {
-      return string.Format( "PacketDataMsg: Id={0}, Ts={1}, Len={2,5}{3}", StreamId, TimeStamp, Data.Length,
-                            ( Data.Length > 4 ) ? string.Format( ", Type=0x{0:X}", Data[4] ) : string.Empty );
+      return string.Format( "PacketDataMsg: Id={0}, Ts={1}, Len={2,5}{3}", StreamId, TimeStamp, Data?.Length ?? 0,
+                            ( Data?.Length > 4 ) ? string.Format( ", Type=0x{0:X}", Data[4] ) : string.Empty );
     }
     #endregion
   }

@@ -58,7 +58,7 @@ namespace Melledor.StreamingServer.Comms.Encoder
         }
 
         public override string ToString() {
-            return string.Format("SIInitMsg: SeqNo={0}, SeqCount={1}, DataLen={2}", SeqNo, SeqCount, Data.Length);
+            return string.Format("SIInitMsg: SeqNo={0}, SeqCount={1}, DataLen={2}", SeqNo, SeqCount, Data?.Length ?? 0);
         }
     }
 }
