@@ -52,7 +52,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
         {
             get
             {
-                object[] attributes = EventType.GetType().GetField(EventType.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
+                object[] attributes = EventType.GetType().GetField(EventType.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false);
                 if (attributes != null && attributes.Length > 0)
                 {
                     return (attributes[0] as DescriptionAttribute).Description;

@@ -6,7 +6,7 @@ namespace Melledor.StreamingServer.Comms.Common.VB20
     {
         public static string GetDescription(TriggeredEventTypes value)
         {
-            object[] attributes = value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(DescriptionAttribute), false);
+            object[] attributes = value.GetType().GetField(value.ToString())?.GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (attributes != null && attributes.Length > 0)
             {
                 return (attributes[0] as DescriptionAttribute).Description;
