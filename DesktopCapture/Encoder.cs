@@ -532,7 +532,7 @@ namespace DesktopCapture
             {
                 try
                 {
-                    _pushToTalk.Init(0);
+                    ret = _pushToTalk.Init(0) == 0;
                 }
                 catch (Exception ex)
                 {
@@ -550,7 +550,7 @@ namespace DesktopCapture
             {
                 try
                 {
-                    _pushToTalk.RequestStart(start);
+                    ret = _pushToTalk.RequestStart(start) == 0;
                 }
                 catch (Exception ex)
                 {
