@@ -1118,7 +1118,7 @@ namespace DesktopCapture
 
               hr = _passThrough.SetCallback(this);
               if (hr < 0)
-                  this.ThrowEncoderException(String.Format("IPassThrough.SetCallback failed.", hr));
+                  this.ThrowEncoderException("IPassThrough.SetCallback failed.", hr);
 
                 ///////////////////
                 //PUSH TO TALK///
@@ -1130,7 +1130,7 @@ namespace DesktopCapture
 
                 hr = _pushToTalk.SetCallback(this);
                 if (hr < 0)
-                    this.ThrowEncoderException(String.Format("IPushToTalk.SetCallback failed.", hr));
+                    this.ThrowEncoderException("IPushToTalk.SetCallback failed.", hr);
 
                 if (setSyncSource)
                 {
