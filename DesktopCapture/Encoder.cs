@@ -1393,12 +1393,15 @@ namespace DesktopCapture
           int hr = 0;
           AMMediaType mt = null;
           AMMediaType[] mts = new AMMediaType[1];
+          IPin audioSourcePin = null;
+          IPin audioEncoderPin = null;
+          IEnumMediaTypes enumMediaTypes = null;
 
           try
           {
               bufferSizeMilliSeconds = Math.Max(10, Math.Min(bufferSizeMilliSeconds, 1000));
 
-              IPin audioSourcePin = DsFindPin.ByCategory(audioSource,
+              audioSourcePin = DsFindPin.ByCategory(audioSource,
                   PinCategory.Capture, 0);
               if (audioSourcePin == null)
               {
@@ -1435,7 +1438,7 @@ namespace DesktopCapture
                   return false;
               }
 
-              IPin audioEncoderPin = DsFindPin.ByDirection(audioEncoder, PinDirection.Input, 0);
+              audioEncoderPin = DsFindPin.ByDirection(audioEncoder, PinDirection.Input, 0);
               if (audioEncoderPin == null)
               {
                   Program.Log("SetAudioLatency Input pin not found");
@@ -1443,7 +1446,6 @@ namespace DesktopCapture
               }
 
               // Get connection AM Media Type
-              IEnumMediaTypes enumMediaTypes = null;
               hr = audioEncoderPin.EnumMediaTypes(out enumMediaTypes);
               if (hr < 0)
               {
@@ -1493,6 +1495,12 @@ namespace DesktopCapture
           {
               DsUtils.FreeAMMediaType(mt);
               DsUtils.FreeAMMediaType(mts[0]);
+              if (enumMediaTypes != null)
+                  System.Runtime.InteropServices.Marshal.ReleaseComObject(enumMediaTypes);
+              if (audioEncoderPin != null)
+                  System.Runtime.InteropServices.Marshal.ReleaseComObject(audioEncoderPin);
+              if (audioSourcePin != null)
+                  System.Runtime.InteropServices.Marshal.ReleaseComObject(audioSourcePin);
           }
        }
 
@@ -1511,11 +1519,13 @@ namespace DesktopCapture
           if (bufferNego == null)
           {
               Program.Log("GetAudioBufferSize IAMBufferNegotiation not found");
+              System.Runtime.InteropServices.Marshal.ReleaseComObject(pin);
               return false;
           }
 
           AllocatorProperties props = new AllocatorProperties();
           hr = bufferNego.GetAllocatorProperties(props);
+          System.Runtime.InteropServices.Marshal.ReleaseComObject(pin);
           Program.Log(
               String.Format("GetAudioBufferSize {0}", (hr >= 0) ? 
                   String.Format("= {0} bytes", props.cbBuffer) : 
